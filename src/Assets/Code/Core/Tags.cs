@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Tags
+{
+	public const string Environment = "Environment";
+}

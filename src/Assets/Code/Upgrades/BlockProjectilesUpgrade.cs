@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BlockProjectilesUpgrade : UpgradeDescription 
+{
+	public float CoveredAngleFromCenter;
+	public bool DeflectAtNearestTarget;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CloneUpgrade : UpgradeDescription 
+{
+	public override void OnUpgradeCredited()
+	{
+		Singleton<CloneManager>.Instance.CreateClone();
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SingleValueFloatUpgrade : UpgradeDescription 
+{
+	public float Value;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SingleValueUpgrade : UpgradeDescription 
+{
+	public int Value;
+}

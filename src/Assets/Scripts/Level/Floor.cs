@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Floor : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class EnemyCount
+{
+    public EnemyType EnemyType;
+
+    public int Count;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class DebugSphereManager : Singleton<DebugSphereManager>
+{
+    public Transform DebugSpherePrefab;
+
+    public void SpawnDebugSphere(Vector3 worldPosition)
+    {
+        Transform sphere = (Transform) Instantiate(DebugSpherePrefab);
+        sphere.SetParent(transform);
+        sphere.position = worldPosition;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ArenaCameraTarget : MonoBehaviour
+{
+	public float TargetFieldOfView;
+
+}
