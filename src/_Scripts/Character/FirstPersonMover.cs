@@ -1226,7 +1226,7 @@ public class FirstPersonMover : Character
 			
 			UnbalanceOpponentUpgrade upgrade = opponent._upgradeCollection.GetUpgrade<UnbalanceOpponentUpgrade>(UpgradeType.UnbalanceOpponent);
 			AnimatorStateInfo currentInfo = opponent.GetCurrentAnimatorStateInfo();
-			if (upgrade != null && upgrade.StrikeReaction != StrikeReaction.None)
+			if (upgrade != null && upgrade.StrikeReaction != BlockReaction.None)
 			{
 				setUnbalanced(upgrade.RecoveryMultiplier);
 				if (currentInfo.fullPathHash == Animator.StringToHash("Base Layer.StrikeRight"))

@@ -5,6 +5,9 @@ using System.Collections.Generic;
 
 public class VersionNumberManager : Singleton<VersionNumberManager>
 {
+	// Where the latest version is asked for; a run may point it at another server.
+	public string RemoteVersionUrl = "https://itch.io/api/1/x/wharf/latest?target=allador/clonedroneinthedangerzone&channel_name=osx-universal";
+
 	string _versionString;
 	string _remoteVersionString;
 
@@ -38,7 +41,7 @@ public class VersionNumberManager : Singleton<VersionNumberManager>
 
 	IEnumerator sendWWWRequestForRemoteVersion()
 	{
-		WWW www = new WWW("https://itch.io/api/1/x/wharf/latest?target=allador/clonedroneinthedangerzone&channel_name=osx-universal");
+		WWW www = new WWW(RemoteVersionUrl);
 		yield return www;
 
 		string responseText = www.text;

@@ -1,0 +1,10 @@
+// None: not garbage (a character still alive).
+public enum GarbageState
+{
+    None,
+    ReadyToCollect,
+    BeingCollected,
+    BeingSorted,
+    Sorted,
+    InGarbageShute
+}

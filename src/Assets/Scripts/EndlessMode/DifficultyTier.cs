@@ -1,0 +1,8 @@
+public enum DifficultyTier
+{
+    None,
+    Bronze,
+    Silver,
+    Gold,
+    Diamond
+}

@@ -1,0 +1,10 @@
+public enum SpeakerNames
+{
+    Commentator,
+    Commentatron,
+    AnalysisBot,
+    NameAnnouncer,
+    Emperor,
+    Ghost,
+    Robot
+}

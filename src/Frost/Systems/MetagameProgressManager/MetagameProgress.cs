@@ -1,0 +1,5 @@
+public enum MetagameProgress
+{
+    P0_None,
+    P1_EmperorArrived
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIManager : Singleton<UIManager>
+{
+    public RectTransform UIRoot;
+}

@@ -1,0 +1,15 @@
+public enum UpgradeType
+{
+    BowUnlock,
+    KickUnlock,
+    Jetpack,
+    Clone,
+    EnergyCapacity,
+    EnergyRecharge,
+    ArrowWidth,
+    KickPower,
+    GetUp,
+    BlockSwords,
+    UnbalanceOpponent,
+    GoodForm
+}

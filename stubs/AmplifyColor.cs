@@ -1,0 +1,13 @@
+// Stand-in for Amplify Color (Amplify Creations' colour-grading camera effect). Not Amplify Color: the component keeps
+// its LUT settings; nothing is graded or drawn.
+using UnityEngine;
+
+public class AmplifyColorBase : MonoBehaviour
+{
+    public Texture LutTexture;
+    public Texture LutBlendTexture;
+    public float BlendAmount;
+    public float Exposure = 1f;
+}
+
+public class AmplifyColorEffect : AmplifyColorBase { }
