@@ -448,6 +448,8 @@ namespace UnityEngine
         // Not Unity: the folder the text assets are read from, and objects the host registers under a path.
         public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static void Register(string path, Object obj) { s_Registered[path] = obj; }
+        // Not Unity: asked for an asset that is neither registered nor a file (the host makes silent clips this way).
+        public static Func<string, Object> Missing;
         internal static void Clear() { s_Registered.Clear(); s_Loaded.Clear(); }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -466,11 +468,11 @@ namespace UnityEngine
                 }
                 return null;
             }
-            if (!t.IsAssignableFrom(typeof(TextAsset))) return null;
+            if (!t.IsAssignableFrom(typeof(TextAsset))) return loadMissing(path, t);
             if (s_Loaded.TryGetValue(path, out var cached)) return cached;
             string full = Path.Combine(Folder, path.Replace('/', Path.DirectorySeparatorChar));
             string dir = Path.GetDirectoryName(full), file = Path.GetFileName(full);
-            if (!Directory.Exists(dir)) return null;
+            if (!Directory.Exists(dir)) return loadMissing(path, t);
             string found = null;
             foreach (var f in Directory.GetFiles(dir))
             {
@@ -478,10 +480,17 @@ namespace UnityEngine
                 if (fn.EndsWith(".meta")) continue;
                 if (fn == file || Path.GetFileNameWithoutExtension(fn) == file) { found = f; break; }
             }
-            if (found == null) return null;
+            if (found == null) return loadMissing(path, t);
             var asset = new TextAsset(File.ReadAllText(found), File.ReadAllBytes(found)) { name = file };
             s_Loaded[path] = asset;
             return asset;
+        }
+        static Object loadMissing(string path, Type t)
+        {
+            Object made = Missing == null ? null : Missing(path);
+            if (made is null || !t.IsInstanceOfType(made)) return null;
+            s_Registered[path] = made;
+            return made;
         }
         public static void UnloadUnusedAssets() { }
         public static Object[] FindObjectsOfTypeAll(Type type)

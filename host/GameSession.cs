@@ -1,0 +1,345 @@
+// The running game: the Gameplay scene, the frame loop and the typed commands of DESIGN.md. Program and the tests
+// drive it the same way. Prints a line for each sound started, URL opened, error logged, and quit.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace CloneDroneHost
+{
+    public class GameSession : IDisposable
+    {
+        private readonly HostSettings _settings;
+        private readonly TextWriter _output;
+        private Prefabs _prefabs;
+        private GameObject _scene;
+        private string _levelToLoad;
+
+        public bool HasQuit { get; private set; }
+
+        public GameSession(HostSettings settings, TextWriter output)
+        {
+            _settings = settings;
+            _output = output;
+        }
+
+        public void Start()
+        {
+            EngineLoop.Reset();
+            if (_settings.DataFolder != null)
+            {
+                Application.persistentDataPath = _settings.DataFolder;
+            }
+            Resources.Missing = makeMissingAsset;
+            AudioSource.SoundStarted += onSoundStarted;
+            Application.URLOpened += onURLOpened;
+            Application.QuitRequested += onQuitRequested;
+            Application.LevelLoadRequested += onLevelLoadRequested;
+            Application.logMessageReceived += onLogMessageReceived;
+            _prefabs = Prefabs.Build();
+            _scene = GameplayScene.Build(_prefabs, _settings);
+            Frame();
+        }
+
+        public void Dispose()
+        {
+            AudioSource.SoundStarted -= onSoundStarted;
+            Application.URLOpened -= onURLOpened;
+            Application.QuitRequested -= onQuitRequested;
+            Application.LevelLoadRequested -= onLevelLoadRequested;
+            Application.logMessageReceived -= onLogMessageReceived;
+            Resources.Missing = null;
+            EngineLoop.Reset();
+        }
+
+        public void Frame()
+        {
+            EngineLoop.Frame();
+            loadRequestedLevel();
+        }
+
+        public void RunFrames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Frame();
+            }
+        }
+
+        // Runs frames for a time of the real world (unscaled), letting web requests of the game finish as it goes.
+        public void Wait(float seconds)
+        {
+            int frames = Mathf.CeilToInt(seconds / EngineLoop.FrameStep);
+            for (int i = 0; i < frames; i++)
+            {
+                WWW.WaitAll(50);
+                Frame();
+            }
+        }
+
+        public void Execute(string line)
+        {
+            int comment = line.IndexOf('#');
+            string[] words = (comment >= 0 ? line.Substring(0, comment) : line).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return;
+            }
+            string arg1 = words.Length > 1 ? words[1] : null;
+            string arg2 = words.Length > 2 ? words[2] : null;
+            switch (words[0])
+            {
+                case "frames": RunFrames(int.Parse(arg1)); break;
+                case "wait": Wait(parseFloat(arg1)); break;
+                case "key": Input.Press(parseKey(arg1)); Frame(); break;
+                case "hold": Input.Hold(parseKey(arg1)); break;
+                case "release": Input.Release(parseKey(arg1)); break;
+                case "mouse": Input.SetMouseDelta(parseFloat(arg1), parseFloat(arg2)); Frame(); break;
+                case "button": Input.PressMouseButton(int.Parse(arg1)); Frame(); break;
+                case "click": click(Find(arg1), arg2, words.Length > 3 ? words[3] : null); break;
+                case "set": setValue(Find(arg1), arg2); break;
+                case "anim": deliver(() => Find(arg1).SendMessage(arg2, SendMessageOptions.DontRequireReceiver)); break;
+                case "trigger": sendBothWays(arg1, arg2, "OnTriggerEnter", (a, b) => collider(b)); break;
+                case "collide": sendBothWays(arg1, arg2, "OnCollisionEnter", (a, b) => new Collision(collider(b))); break;
+                case "show": Show(); break;
+                case "state": State(); break;
+                case "load": deliver(() => Application.LoadLevel(arg1)); break;
+                default: _output.WriteLine("unknown command: " + words[0]); break;
+            }
+        }
+
+        // Finds an object by its path of names from the scene root; "Player" is the player.
+        public GameObject Find(string path)
+        {
+            if (path == "Player")
+            {
+                FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+                if (player == null)
+                {
+                    throw new ArgumentException("there is no player");
+                }
+                return player.gameObject;
+            }
+            Transform found = _scene.transform.Find(path);
+            if (found == null)
+            {
+                throw new ArgumentException("no object at " + path);
+            }
+            return found.gameObject;
+        }
+
+        public void Show()
+        {
+            Transform uiRoot = GameUIRoot.Instance.transform;
+            List<string> panels = new List<string>();
+            foreach (Transform panel in uiRoot)
+            {
+                if (panel.gameObject.activeSelf)
+                {
+                    panels.Add(pathOf(panel));
+                }
+            }
+            _output.WriteLine("panels: " + string.Join(", ", panels));
+            foreach (Text text in _scene.GetComponentsInChildren<Text>())
+            {
+                if (text.enabled && !string.IsNullOrEmpty(text.text))
+                {
+                    _output.WriteLine(pathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
+                }
+            }
+        }
+
+        public void State()
+        {
+            GameMode mode = GameFlowManager.Instance.GetCurrentGameMode();
+            _output.WriteLine("mode: " + mode);
+            _output.WriteLine("level: " + (LevelManager.Instance.GetLastSpawnedLevelID() ?? "none"));
+            _output.WriteLine("lift: " + ArenaLiftManager.Instance.GetLiftTarget());
+            _output.WriteLine("time scale: " + Time.timeScale.ToString(CultureInfo.InvariantCulture));
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            if (player == null)
+            {
+                _output.WriteLine("player: none");
+            }
+            else
+            {
+                EnergySource energy = player.GetEnergySource();
+                _output.WriteLine("player: position " + player.transform.position + ", " + (player.IsAlive() ? "alive" : "dead")
+                    + ", weapon " + player.GetEquippedWeaponType()
+                    + (energy == null ? "" : ", energy " + energy.GetCurrentEnergy().ToString("0.0", CultureInfo.InvariantCulture)
+                        + "/" + energy.GetMaxEnergy().ToString("0", CultureInfo.InvariantCulture)));
+            }
+            _output.WriteLine("enemies alive: " + CharacterTracker.Instance.GetEnemyCharacters().Count);
+            if (mode != GameMode.None)
+            {
+                _output.WriteLine("clones: " + CloneManager.Instance.GetNumClones());
+                _output.WriteLine("skill points: " + UpgradeManager.Instance.GetAvailableSkillPoints());
+            }
+        }
+
+        private void click(GameObject target, string methodName, string argument)
+        {
+            foreach (MonoBehaviour behaviour in target.GetComponents<MonoBehaviour>())
+            {
+                MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                if (method == null)
+                {
+                    continue;
+                }
+                ParameterInfo[] parameters = method.GetParameters();
+                object[] arguments = parameters.Length == 0 ? new object[0]
+                    : new[] { Convert.ChangeType(argument, parameters[0].ParameterType, CultureInfo.InvariantCulture) };
+                deliver(() => method.Invoke(behaviour, arguments));
+                return;
+            }
+            throw new ArgumentException("no method " + methodName + " on " + target.name);
+        }
+
+        private void setValue(GameObject target, string value)
+        {
+            Slider slider = target.GetComponent<Slider>();
+            Toggle toggle = target.GetComponent<Toggle>();
+            Dropdown dropdown = target.GetComponent<Dropdown>();
+            if (slider != null)
+            {
+                slider.value = parseFloat(value);
+            }
+            else if (toggle != null)
+            {
+                toggle.isOn = bool.Parse(value);
+            }
+            else if (dropdown != null)
+            {
+                dropdown.value = int.Parse(value);
+            }
+            else
+            {
+                throw new ArgumentException(target.name + " has no slider, toggle or dropdown");
+            }
+        }
+
+        private void sendBothWays(string pathA, string pathB, string message, Func<GameObject, GameObject, object> argument)
+        {
+            GameObject a = Find(pathA);
+            GameObject b = Find(pathB);
+            deliver(() => a.SendMessage(message, argument(a, b), SendMessageOptions.DontRequireReceiver));
+            deliver(() => b.SendMessage(message, argument(b, a), SendMessageOptions.DontRequireReceiver));
+        }
+
+        private static Collider collider(GameObject target)
+        {
+            Collider found = target.GetComponent<Collider>();
+            return found != null ? found : target.GetComponentInChildren<Collider>();
+        }
+
+        private void deliver(Action action)
+        {
+            EngineLoop.Deliver(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (TargetInvocationException invocation)
+                {
+                    throw invocation.InnerException;
+                }
+            });
+            loadRequestedLevel();
+        }
+
+        private void loadRequestedLevel()
+        {
+            if (_levelToLoad == null)
+            {
+                return;
+            }
+            _levelToLoad = null;
+            EngineLoop.UnloadScene();
+            _scene = GameplayScene.Build(_prefabs, _settings);
+        }
+
+        // A speech clip lasts as long as its sentence takes its speaker to say; other missing clips are short.
+        private static Object makeMissingAsset(string path)
+        {
+            if (!path.StartsWith("Audio/"))
+            {
+                return null;
+            }
+            string clipName = path.Substring("Audio/".Length);
+            return Kit.Clip(clipName, speechSeconds(clipName));
+        }
+
+        private static float speechSeconds(string clipName)
+        {
+            SpeechAudioManager speech = SpeechAudioManager.Instance;
+            for (int digits = 1; speech != null && digits < clipName.Length && char.IsDigit(clipName[clipName.Length - digits]); digits++)
+            {
+                string sequenceName = clipName.Substring(0, clipName.Length - digits);
+                int index = int.Parse(clipName.Substring(clipName.Length - digits));
+                SpeechSequence sequence = speech.ReadSpreadsheetsFromDisk().FirstOrDefault(s => s.SequenceName == sequenceName);
+                if (sequence != null && index < sequence.Sentences.Count)
+                {
+                    SpeechSentence sentence = sequence.Sentences[index];
+                    int words = sentence.SpeechText.Split(' ').Length;
+                    return Mathf.Max(0.5f, words * 60f / speech.GetSpeakerDefinition(sentence.SpeakerName).WordsPerMinute);
+                }
+            }
+            return 0.6f;
+        }
+
+        private void onSoundStarted(AudioSource source, AudioClip clip)
+        {
+            _output.WriteLine("sound " + (clip == null ? "(none)" : clip.name) + " volume " + source.volume.ToString("0.##", CultureInfo.InvariantCulture));
+        }
+
+        private void onURLOpened(string url)
+        {
+            _output.WriteLine("url " + url);
+        }
+
+        private void onQuitRequested()
+        {
+            HasQuit = true;
+            _output.WriteLine("quit");
+        }
+
+        private void onLevelLoadRequested(string levelName)
+        {
+            _levelToLoad = levelName;
+        }
+
+        private void onLogMessageReceived(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
+            {
+                _output.WriteLine(type.ToString().ToLowerInvariant() + ": " + condition);
+            }
+        }
+
+        private string pathOf(Transform target)
+        {
+            List<string> names = new List<string>();
+            for (Transform current = target; current != null && current != _scene.transform; current = current.parent)
+            {
+                names.Insert(0, current.name);
+            }
+            return string.Join("/", names);
+        }
+
+        private static KeyCode parseKey(string name)
+        {
+            return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+        }
+
+        private static float parseFloat(string text)
+        {
+            return float.Parse(text, CultureInfo.InvariantCulture);
+        }
+    }
+}
