@@ -153,7 +153,9 @@ namespace CloneDroneHost
             character.MaxSpeed = maxSpeed;
             character.MaxLegsRotation = 60f;
             character.gameObject.AddComponent<Rigidbody>().freezeRotation = true;
-            character.gameObject.AddComponent<GarbageTarget>();
+            // A robot becomes garbage when it dies (Character.onDeath makes it ReadyToCollect); until then it is in
+            // the one state that the clean-up between levels (GarbageManager.DestroyAllGarbage) leaves alone.
+            character.gameObject.AddComponent<GarbageTarget>().State = GarbageState.InGarbageShute;
         }
 
         // ---- projectiles and effects ----

@@ -1,7 +1,5 @@
-// None: not garbage (a character still alive).
 public enum GarbageState
 {
-    None,
     ReadyToCollect,
     BeingCollected,
     BeingSorted,
