@@ -125,10 +125,18 @@ namespace CloneDroneHost
                 }
                 return player.gameObject;
             }
-            Transform found = _scene.transform.Find(path);
-            if (found == null)
+            Transform found = _scene.transform;
+            foreach (string segment in path.Split('/'))
             {
-                throw new ArgumentException("no object at " + path);
+                // "Name[i]" is the i-th child of that name, where copies of one prefab share a name.
+                int bracket = segment.EndsWith("]") ? segment.LastIndexOf('[') : -1;
+                string name = bracket < 0 ? segment : segment.Substring(0, bracket);
+                int index = bracket < 0 ? 0 : int.Parse(segment.Substring(bracket + 1, segment.Length - bracket - 2));
+                found = found.Cast<Transform>().Where(child => child.name == name).ElementAtOrDefault(index);
+                if (found == null)
+                {
+                    throw new ArgumentException("no object at " + path);
+                }
             }
             return found.gameObject;
         }

@@ -1,0 +1,60 @@
+using Xunit;
+
+public class StoryTests
+{
+    [Fact]
+    public void AStoryGameBuildsAHumanAndSpawnsTheFirstLevel()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked", "wait 15");
+            string state = game.State();
+            Assert.Contains("mode: Story", state);
+            Assert.Contains("level: Story1", state);
+            Assert.Contains("player: position (-30.0, -20.0, -30.0), alive", state);
+            Assert.Contains("enemies alive: 1", state);
+            string shown = game.Run("show");
+            Assert.Matches("HumanFactsUI/NameLabel: \\w+ \\w+", shown);
+            Assert.Matches("HumanFactsUI/OccupationLabel: \\w+", shown);
+            Assert.Contains("GameUIRoot/Subtitles/SubtitleText: ", shown);
+            Assert.DoesNotContain("GameUIRoot/TitleScreenUI", shown);
+        }
+    }
+
+    [Fact]
+    public void WinningARoundGivesASkillPointAndTheLiftTakesThePlayerToTheNextLevel()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            Assert.Contains("lift: Arena", game.State());
+            game.KillEnemies();
+            string afterVictory = game.Run("wait 3", "state");
+            Assert.Contains("skill points: 1", afterVictory);
+            Assert.Contains("sound AnnounceVictory", afterVictory);
+
+            string back = game.Run("trigger ArenaLiftManager/Lift Player", "wait 8", "state", "show");
+            Assert.Contains("lift: UpgradeRoom", back);
+            Assert.Contains("level: Story2", back);
+            Assert.Contains("enemies alive: 2", back);
+            Assert.Contains("UpgradeAvailableText/Label: Upgrades: 1", back);
+            Assert.Contains("HumanFactsUI/NextHumanLabel: Current Human:", back);
+        }
+    }
+
+    [Fact]
+    public void ThePlayerDyingWithNoClonesLosesTheGameBackToTheFirstLevel()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            game.KillEnemies();
+            game.Run("wait 3", "trigger ArenaLiftManager/Lift Player", "wait 8");
+            game.Run("trigger ArenaLiftManager/Lift Player", "wait 7", "click Player Kill", "wait 3");
+            string lost = game.Run("show", "state");
+            Assert.Contains("GameUIRoot/WinLoseDialog", lost);
+            Assert.Contains("dead", lost);
+            Assert.Contains("skill points: 0", lost);
+        }
+    }
+}
