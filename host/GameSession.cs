@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -85,7 +86,9 @@ namespace CloneDroneHost
         public void Execute(string line)
         {
             int comment = line.IndexOf('#');
-            string[] words = (comment >= 0 ? line.Substring(0, comment) : line).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            // Words are split at spaces; a path with spaces in it goes in double quotes.
+            string[] words = Regex.Matches(comment >= 0 ? line.Substring(0, comment) : line, "\"[^\"]*\"|\\S+")
+                .Cast<Match>().Select(match => match.Value.Trim('"')).ToArray();
             if (words.Length == 0)
             {
                 return;
@@ -149,7 +152,7 @@ namespace CloneDroneHost
             {
                 if (panel.gameObject.activeSelf)
                 {
-                    panels.Add(pathOf(panel));
+                    panels.Add(PathOf(panel));
                 }
             }
             _output.WriteLine("panels: " + string.Join(", ", panels));
@@ -157,7 +160,7 @@ namespace CloneDroneHost
             {
                 if (text.enabled && !string.IsNullOrEmpty(text.text))
                 {
-                    _output.WriteLine(pathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
+                    _output.WriteLine(PathOf(text.transform) + ": " + text.text.Replace("\n", " / "));
                 }
             }
         }
@@ -330,7 +333,7 @@ namespace CloneDroneHost
             }
         }
 
-        private string pathOf(Transform target)
+        public string PathOf(Transform target)
         {
             List<string> names = new List<string>();
             for (Transform current = target; current != null && current != _scene.transform; current = current.parent)

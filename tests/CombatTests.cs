@@ -1,0 +1,38 @@
+using System.Linq;
+using PicaVoxel;
+using UnityEngine;
+using Xunit;
+
+public class CombatTests
+{
+    [Fact]
+    public void ASwordSweptThroughARobotsHeadCutsItsVoxelsKillsItAndWinsTheRound()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            game.Run("wait 1");
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            enemy.GetComponent<AIController>().enabled = false;
+            MechBodyPart head = enemy.GetComponentsInChildren<MechBodyPart>().First(part => part.PartType == MechBodyPartType.Head);
+            SwordHitArea blade = player.GetCharacterModel().SwordHitArea;
+            Vector3 bladeMiddle = (blade.EdgePoint1.position + blade.EdgePoint2.position) * 0.5f;
+            enemy.transform.position += bladeMiddle + player.transform.forward * 0.4f - head.transform.position;
+            int activeVoxels = head.GetComponent<Volume>().GetCurrentFrame().Voxels.Count(voxel => voxel.Active);
+
+            string bladePath = game.Session.PathOf(blade.transform);
+            string chunkPath = "\"" + game.Session.PathOf(head.GetComponentInChildren<Chunk>().transform) + "\"";
+            game.Run("anim " + game.Session.PathOf(player.GetCharacterModel().UpperAnimator.transform) + " OnSwordSwingStarted", "hold W");
+            for (int frame = 0; frame < 20 && enemy.IsAlive(); frame++)
+            {
+                game.Run("trigger " + bladePath + " " + chunkPath, "frames 1");
+            }
+            game.Run("release W");
+
+            Assert.False(enemy.IsAlive());
+            Assert.True(head.GetComponent<Volume>().GetCurrentFrame().Voxels.Count(voxel => voxel.Active && voxel.Value != 1) < activeVoxels);
+            Assert.Contains("skill points: 1", game.Run("wait 2", "state"));
+        }
+    }
+}
