@@ -1,5 +1,5 @@
 // Stand-in for Unity's audio (AudioClip, AudioSource, AudioListener, UnityEngine.Audio's AudioMixer and
-// AudioMixerGroup). Not Unity: nothing is heard; a source plays for its clip's length in game time (Time.time),
+// AudioMixerGroup). Not Unity: nothing is heard; a source plays for its clip's length in real (unscaled) time, as Unity's audio ignores Time.timeScale,
 // and each sound started is reported through AudioSource.SoundStarted.
 using System;
 using System.Collections.Generic;
@@ -85,9 +85,9 @@ namespace UnityEngine
             {
                 if (!_playing || _pausedAt >= 0f || clip == null) return false;
                 if (!Active) { _playing = false; return false; }
-                if (Time.time < _start) return true;
+                if (Time.unscaledTime < _start) return true;
                 if (loop) return true;
-                if (Time.time - _start < ClipLength) return true;
+                if (Time.unscaledTime - _start < ClipLength) return true;
                 _playing = false;
                 return false;
             }
@@ -98,17 +98,17 @@ namespace UnityEngine
             get
             {
                 if (!_playing || clip == null) return 0f;
-                float t = (_pausedAt >= 0f ? _pausedAt : Time.time) - _start;
+                float t = (_pausedAt >= 0f ? _pausedAt : Time.unscaledTime) - _start;
                 if (t < 0f) return 0f;
                 return loop && ClipLength > 0f ? t % ClipLength : Mathf.Min(t, ClipLength);
             }
-            set { _start = (_pausedAt >= 0f ? _pausedAt : Time.time) - value; }
+            set { _start = (_pausedAt >= 0f ? _pausedAt : Time.unscaledTime) - value; }
         }
 
         void Begin(float delay)
         {
             if (clip == null || !Active) return;
-            _start = Time.time + delay;
+            _start = Time.unscaledTime + delay;
             _playing = true;
             _pausedAt = -1f;
             var h = SoundStarted; if (h != null) h(this, clip);
@@ -126,8 +126,8 @@ namespace UnityEngine
         void OnEnable() { if (playOnAwake && clip != null) Begin(0f); }
         void OnDisable() { Stop(); }
         public void Stop() { _playing = false; _pausedAt = -1f; }
-        public void Pause() { if (isPlaying) _pausedAt = Time.time; }
-        public void UnPause() { if (_pausedAt >= 0f) { _start += Time.time - _pausedAt; _pausedAt = -1f; } }
+        public void Pause() { if (isPlaying) _pausedAt = Time.unscaledTime; }
+        public void UnPause() { if (_pausedAt >= 0f) { _start += Time.unscaledTime - _pausedAt; _pausedAt = -1f; } }
     }
 }
 

@@ -21,7 +21,7 @@ public class WorldAudioSource : MonoBehaviour
         _audioSource.outputAudioMixerGroup = clipDefinition.MixerGroup;
         _audioSource.loop = loop;
         _audioSource.volume = volume;
-        _timeToStart = Time.time + Mathf.Max(0f, delay);
+        _timeToStart = Time.unscaledTime + Mathf.Max(0f, delay);
         if (delay > 0f)
         {
             _audioSource.PlayDelayed(delay);
@@ -49,7 +49,7 @@ public class WorldAudioSource : MonoBehaviour
         {
             transform.position = _target.position;
         }
-        if (Time.time >= _timeToStart && !_audioSource.isPlaying)
+        if (Time.unscaledTime >= _timeToStart && !_audioSource.isPlaying)
         {
             finish();
         }
