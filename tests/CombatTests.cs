@@ -35,4 +35,34 @@ public class CombatTests
             Assert.Contains("skill points: 1", game.Run("wait 2", "state"));
         }
     }
+
+    [Fact]
+    public void AnArrowShotAtARobotCutsThroughItsHeadAndCostsEnergy()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
+            "{\"PlayerUpgrades\":{\"BowUnlock\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
+            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        {
+            game.StartStoryRound();
+            game.Run("wait 1", "key Alpha2");
+            Assert.Contains("weapon Bow, energy 1.0/1", game.State());
+
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            enemy.GetComponent<AIController>().enabled = false;
+            game.Run("hold Mouse0", "wait 0.5", "release Mouse0", "frames 2");
+            Assert.Contains("energy 0.", game.State());
+
+            ArrowProjectile arrow = Object.FindObjectOfType<ArrowProjectile>();
+            MechBodyPart head = enemy.GetComponentsInChildren<MechBodyPart>().First(part => part.PartType == MechBodyPartType.Head);
+            enemy.transform.position += arrow.transform.position + player.CameraHolderTransform.forward * 4f - head.transform.position;
+            string bladePath = game.Session.PathOf(arrow.BladeCutArea.transform);
+            string chunkPath = "\"" + game.Session.PathOf(head.GetComponentInChildren<Chunk>().transform) + "\"";
+            for (int frame = 0; frame < 20 && enemy.IsAlive(); frame++)
+            {
+                game.Run("trigger " + bladePath + " " + chunkPath, "frames 1");
+            }
+            Assert.False(enemy.IsAlive());
+        }
+    }
 }
