@@ -65,4 +65,26 @@ public class CombatTests
             Assert.False(enemy.IsAlive());
         }
     }
+
+    [Fact]
+    public void TheJetpackCarriesThePlayerForwardOnItsEnergyUntilItRunsOut()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
+            "{\"PlayerUpgrades\":{\"Jetpack\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
+            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        {
+            game.StartStoryRound();
+            game.Run("wait 2");
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            Vector3 start = player.transform.position;
+            string flying = game.Run("hold LeftShift", "frames 3", "release LeftShift", "frames 10");
+            Assert.True(player.IsJetpackEngaged());
+            Assert.Contains("sound JetpackActivate", flying);
+            Assert.True(Vector3.Dot(player.transform.position - start, player.transform.forward) > 0.5f);
+            Assert.True(player.GetEnergySource().GetCurrentEnergy() < 1f);
+
+            game.Run("wait 3");
+            Assert.False(player.IsJetpackEngaged());
+        }
+    }
 }
