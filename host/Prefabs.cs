@@ -450,6 +450,7 @@ namespace CloneDroneHost
         {
             GarbageRobot robot = Kit.Add<GarbageRobot>("GarbageRobot", Root);
             characterBasics(robot, 8f);
+            robot.IsNeutral = true;
             robot.GetComponent<Rigidbody>().useGravity = false;
             robot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.6f, 0.8f);
             speaker(robot.gameObject);

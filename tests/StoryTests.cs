@@ -57,4 +57,21 @@ public class StoryTests
             Assert.Contains("skill points: 0", lost);
         }
     }
+
+    [Fact]
+    public void AfterAWonRoundGarbageRobotsCarryTheDeadRobotAndItsWeaponsIntoTheShute()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            Character enemy = CharacterTracker.Instance.GetEnemyCharacters()[0];
+            game.KillEnemies();
+            Assert.Equal(GarbageState.ReadyToCollect, enemy.GetComponent<GarbageTarget>().State);
+            game.Run("wait 5");
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<GarbageRobot>());
+            game.Run("wait 10");
+            Assert.Equal(GarbageState.InGarbageShute, enemy.GetComponent<GarbageTarget>().State);
+            Assert.Contains("enemies alive: 0", game.State());
+        }
+    }
 }
