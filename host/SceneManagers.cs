@@ -176,11 +176,6 @@ namespace CloneDroneHost
                 {
                     speaker.SpeechAnimator = Commentator(name.ToString(), booth, new Vector3(-3f + 3f * i, 0f, 0f));
                 }
-                else if (name == SpeakerNames.Emperor)
-                {
-                    // EmperorArrivalManager switches the Emperor's animator off and on: a plain one that moves nothing.
-                    speaker.SpeechAnimator = speaker.AudioSource.gameObject.AddComponent<ISpeechAnimator>();
-                }
                 speech.SpeakerDefinitions[i] = speaker;
             }
         }

@@ -13,7 +13,7 @@ namespace CloneDroneHost
 
         static void BuildSetPieces(Transform sceneRoot, Prefabs prefabs, GameUIRoot ui)
         {
-            Transform uiRoot = ui != null ? ui.transform : null;
+            Transform uiRoot = ui.transform;
             BuildRooms(sceneRoot);
             BuildLift(sceneRoot);
             BuildArenaCameras(sceneRoot, uiRoot);
@@ -157,13 +157,11 @@ namespace CloneDroneHost
             titleCamera.gameObject.SetActive(false);
             manager.TitleScreenCamera = titleCamera;
 
-            Transform comingUp = uiRoot != null ? uiRoot.Find("ComingUpUI") : null;
-            manager.ComingUpUI = comingUp != null ? comingUp.gameObject : null;
+            manager.ComingUpUI = uiRoot.Find("ComingUpUI").gameObject;
         }
 
         static GarbageManager BuildGarbageRoom(Transform sceneRoot)
         {
-            Kit.Add<GarbageWorldRoot>("GarbageWorldRoot", sceneRoot);
             GarbageManager manager = Kit.Add<GarbageManager>("GarbageManager", sceneRoot);
             Transform root = manager.transform;
             manager.EndLevelWaitBeforeCollecting = 3f;
@@ -338,18 +336,9 @@ namespace CloneDroneHost
             ISpeechAnimator face = Kit.Add<ISpeechAnimator>("Face", upper, new Vector3(0f, 1.2f, 0f));
             section.SetActive(false);
 
-            // The emperor speaks through his face here unless the speakers were given another animator.
-            SpeechAudioManager speech = sceneRoot.GetComponentInChildren<SpeechAudioManager>(true);
-            if (speech != null && speech.SpeakerDefinitions != null)
-            {
-                foreach (SpeakerDefinition speaker in speech.SpeakerDefinitions)
-                {
-                    if (speaker != null && speaker.SpeakerName == SpeakerNames.Emperor && speaker.SpeechAnimator == null)
-                    {
-                        speaker.SpeechAnimator = face;
-                    }
-                }
-            }
+            // The emperor speaks through his face.
+            SpeakerDefinition[] speakers = sceneRoot.GetComponentInChildren<SpeechAudioManager>(true).SpeakerDefinitions;
+            System.Array.Find(speakers, speaker => speaker.SpeakerName == SpeakerNames.Emperor).SpeechAnimator = face;
         }
 
         static void BuildUpgradeStation(Transform sceneRoot, Transform uiRoot)
@@ -380,21 +369,8 @@ namespace CloneDroneHost
             station.UpgradeNotAvailableLabel.SetActive(false);
             station.UpgradeCamera = Kit.Point("UpgradeCamera", root, new Vector3(0f, 2.5f, 4f), 180f);
 
-            Transform pressE = uiRoot != null ? uiRoot.Find("UpgradePressE") : null;
-            if (pressE != null)
-            {
-                station.UpgradePressE = pressE.gameObject;
-                FollowWorldTransform follow = pressE.GetComponent<FollowWorldTransform>();
-                if (follow == null)
-                {
-                    follow = pressE.gameObject.AddComponent<FollowWorldTransform>();
-                }
-                follow.Target = robot.transform;
-                if (pressE.GetComponent<Animator>() == null)
-                {
-                    pressE.gameObject.AddComponent<Animator>();
-                }
-            }
+            station.UpgradePressE = uiRoot.Find("UpgradePressE").gameObject;
+            station.UpgradePressE.GetComponent<FollowWorldTransform>().Target = robot.transform;
         }
 
         static void BuildArenaArrows(Transform sceneRoot, GarbageManager garbage)
