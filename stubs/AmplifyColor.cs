@@ -5,9 +5,6 @@ using UnityEngine;
 public class AmplifyColorBase : MonoBehaviour
 {
     public Texture LutTexture;
-    public Texture LutBlendTexture;
-    public float BlendAmount;
-    public float Exposure = 1f;
 }
 
 public class AmplifyColorEffect : AmplifyColorBase { }

@@ -17,8 +17,6 @@ namespace PicaVoxel
 
         private readonly HashSet<PicaVoxelPoint> _dirtyChunks = new HashSet<PicaVoxelPoint>();
 
-        public int DirtyChunkCount { get { return _dirtyChunks.Count; } }
-
         void Awake()
         {
             if (ParentVolume == null && transform.parent != null) ParentVolume = transform.parent.GetComponent<Volume>();
@@ -62,13 +60,6 @@ namespace PicaVoxel
             return new PicaVoxelPoint(Mathf.FloorToInt(l.x), Mathf.FloorToInt(l.y), Mathf.FloorToInt(l.z));
         }
 
-        // Array position as a Vector3 (PicaVoxel's GetVoxelPosition).
-        public Vector3 GetVoxelPosition(Vector3 worldPos)
-        {
-            PicaVoxelPoint p = GetVoxelArrayPosition(worldPos);
-            return new Vector3(p.X, p.Y, p.Z);
-        }
-
         public Vector3 GetVoxelWorldPosition(int x, int y, int z)
         {
             float s = Size;
@@ -91,19 +82,6 @@ namespace PicaVoxel
         }
         public void SetVoxelStateAtArrayPosition(PicaVoxelPoint p, VoxelState state) { SetVoxelStateAtArrayPosition(p.X, p.Y, p.Z, state); }
 
-        public PicaVoxelPoint SetVoxelAtWorldPosition(Vector3 worldPos, Voxel voxel)
-        {
-            PicaVoxelPoint p = GetVoxelArrayPosition(worldPos);
-            SetVoxelAtArrayPosition(p, voxel);
-            return p;
-        }
-        public PicaVoxelPoint SetVoxelStateAtWorldPosition(Vector3 worldPos, VoxelState state)
-        {
-            PicaVoxelPoint p = GetVoxelArrayPosition(worldPos);
-            SetVoxelStateAtArrayPosition(p, state);
-            return p;
-        }
-
         // Chunk bookkeeping only: no meshes are built.
         public void SetChunkAtVoxelPositionDirty(int x, int y, int z)
         {
@@ -117,20 +95,6 @@ namespace PicaVoxel
                 for (int y = 0; y < YSize; y += ChunkY)
                     for (int z = 0; z < ZSize; z += ChunkZ)
                         SetChunkAtVoxelPositionDirty(x, y, z);
-        }
-
-        public void GenerateNewFrame()
-        {
-            Voxels = new Voxel[XSize * YSize * ZSize];
-            for (int i = 0; i < Voxels.Length; i++) Voxels[i].Value = 128;
-        }
-
-        // Restores voxels hidden by Explode.
-        public void Rebuild()
-        {
-            if (Voxels == null) return;
-            for (int i = 0; i < Voxels.Length; i++) if (Voxels[i].State == VoxelState.Hidden) Voxels[i].State = VoxelState.Active;
-            UpdateAllChunks();
         }
 
         public Transform ChunkContainer

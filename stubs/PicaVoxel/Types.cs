@@ -7,7 +7,7 @@ namespace PicaVoxel
 {
     public enum VoxelState : byte { Inactive = 0, InActive = 0, Active = 1, Hidden = 2 }
 
-    public enum CollisionMode { None, MeshColliderConvex, MeshColliderConcave }
+    public enum CollisionMode { None, MeshColliderConvex }
 
     [Serializable]
     public struct Voxel
@@ -23,12 +23,9 @@ namespace PicaVoxel
     {
         public int X, Y, Z;
         public PicaVoxelPoint(int x, int y, int z) { X = x; Y = y; Z = z; }
-        public PicaVoxelPoint(Vector3 v) { X = (int)v.x; Y = (int)v.y; Z = (int)v.z; }
         public bool Equals(PicaVoxelPoint o) { return X == o.X && Y == o.Y && Z == o.Z; }
         public override bool Equals(object o) { return o is PicaVoxelPoint p && Equals(p); }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Z); }
-        public static bool operator ==(PicaVoxelPoint a, PicaVoxelPoint b) { return a.Equals(b); }
-        public static bool operator !=(PicaVoxelPoint a, PicaVoxelPoint b) { return !a.Equals(b); }
         public override string ToString() { return "(" + X + ", " + Y + ", " + Z + ")"; }
     }
 
@@ -45,10 +42,8 @@ namespace PicaVoxel
         public Volume VoxelObject;
         public List<BatchVoxel> Voxels = new List<BatchVoxel>();
         public Batch(Volume voxelObject) { VoxelObject = voxelObject; }
-        public Batch(Volume voxelObject, int initialSize) { VoxelObject = voxelObject; Voxels = new List<BatchVoxel>(initialSize); }
         public void Add(Voxel voxel, int x, int y, int z, Vector3 worldPos) { Add(voxel, new PicaVoxelPoint(x, y, z), worldPos); }
         public void Add(Voxel voxel, PicaVoxelPoint p, Vector3 worldPos) { Voxels.Add(new BatchVoxel(voxel, p, worldPos)); }
-        public void Clear() { Voxels.Clear(); }
         public void Dispose() { Voxels.Clear(); VoxelObject = null; }
     }
 
@@ -59,20 +54,11 @@ namespace PicaVoxel
         public PicaVoxelPoint Position;     // chunk index in the frame's chunk grid
         public PicaVoxelPoint VoxelStart;   // first voxel (array position) it covers
         public PicaVoxelPoint VoxelCount;   // how many voxels it covers on each axis
-        public bool IsUpdated;
     }
 
     public class Exploder : MonoBehaviour
     {
-        public enum ExplodeTargets { All, AllButSelf, SelfOnly }
-        public enum ExplodeValueFilterOperation { LessThan, LessThanOrEqualTo, EqualTo, GreaterThanOrEqualTo, GreaterThan }
-
-        public string Tag = "PicaVoxelVolume";
-        public float ExplosionRadius = 2f;
-        public float ParticleVelocity = 2f;
-        public ExplodeTargets ExplodeTarget = ExplodeTargets.All;
-        public ExplodeValueFilterOperation ValueFilterOperation = ExplodeValueFilterOperation.GreaterThanOrEqualTo;
-        public int ValueFilter = 0;
+        public enum ExplodeValueFilterOperation { LessThan, LessThanOrEqualTo, EqualTo, GreaterThanOrEqualTo }
 
         public static bool Passes(byte value, int filter, ExplodeValueFilterOperation op)
         {
@@ -98,16 +84,10 @@ namespace PicaVoxel
             set { _instance = value; }
         }
 
-        public float ParticleLifetime = 2f;
-        public int MaxBatchParticles = 1000;
-        public ParticleSystem System;
-        public string CollisionTag = "PicaVoxelVolume";
         public int ParticlesSpawned;
 
         void Awake() { _instance = this; }
 
         public void SpawnSingle(Vector3 worldPos, Voxel voxel, float voxelSize, Vector3 velocity) { ParticlesSpawned++; }
-        public void SpawnSingle(Vector3 worldPos, Voxel voxel, float voxelSize, Vector3 velocity, float lifeTime) { ParticlesSpawned++; }
-        public void SpawnBatch(Batch batch, Func<Vector3, Vector3> velocityFn) { ParticlesSpawned += Math.Min(batch.Voxels.Count, MaxBatchParticles); }
     }
 }

@@ -15,18 +15,12 @@ namespace PicaVoxel
         public int YSize = 32;
         public int ZSize = 32;
         public float VoxelSize = 0.1f;
-        public float OverlapAmount = 0f;
         public Vector3 Pivot = Vector3.zero;
         public int CurrentFrame = 0;
         public List<Frame> Frames = new List<Frame>();
         public Material Material;
         public bool CollisionTrigger;
         public CollisionMode CollisionMode = CollisionMode.MeshColliderConvex;
-        public bool RuntimeOnlyMesh;
-        public int ChunkLayer;
-        public Color[] PaletteColors = new Color[25];
-
-        public int NumFrames { get { return Frames == null ? 0 : Frames.Count; } }
 
         void Awake()
         {
@@ -35,41 +29,14 @@ namespace PicaVoxel
         }
 
         public Frame GetCurrentFrame() { return Frames[CurrentFrame]; }
-
-        public Voxel? GetVoxelAtWorldPosition(Vector3 pos) { return GetCurrentFrame().GetVoxelAtWorldPosition(pos); }
-        public Voxel? GetVoxelAtArrayPosition(int x, int y, int z) { return GetCurrentFrame().GetVoxelAtArrayPosition(x, y, z); }
-        public PicaVoxelPoint GetVoxelArrayPosition(Vector3 pos) { return GetCurrentFrame().GetVoxelArrayPosition(pos); }
-        public Vector3 GetVoxelPosition(Vector3 pos) { return GetCurrentFrame().GetVoxelPosition(pos); }
-        public Vector3 GetVoxelWorldPosition(int x, int y, int z) { return GetCurrentFrame().GetVoxelWorldPosition(x, y, z); }
-        public void SetVoxelAtArrayPosition(PicaVoxelPoint p, Voxel v) { GetCurrentFrame().SetVoxelAtArrayPosition(p, v); }
-        public void SetVoxelAtArrayPosition(int x, int y, int z, Voxel v) { GetCurrentFrame().SetVoxelAtArrayPosition(x, y, z, v); }
-        public void SetVoxelStateAtArrayPosition(PicaVoxelPoint p, VoxelState s) { GetCurrentFrame().SetVoxelStateAtArrayPosition(p, s); }
-        public void SetVoxelStateAtArrayPosition(int x, int y, int z, VoxelState s) { GetCurrentFrame().SetVoxelStateAtArrayPosition(x, y, z, s); }
-        public PicaVoxelPoint SetVoxelAtWorldPosition(Vector3 pos, Voxel v) { return GetCurrentFrame().SetVoxelAtWorldPosition(pos, v); }
-        public PicaVoxelPoint SetVoxelStateAtWorldPosition(Vector3 pos, VoxelState s) { return GetCurrentFrame().SetVoxelStateAtWorldPosition(pos, s); }
-
-        public void UpdateChunks(bool immediate) { GetCurrentFrame().UpdateChunks(immediate); }
         public void UpdateAllChunks() { GetCurrentFrame().UpdateAllChunks(); }
-        public void UpdateAllChunksNextFrame() { GetCurrentFrame().UpdateAllChunksNextFrame(); }
         public void CreateChunks() { foreach (Frame f in Frames) if (f != null) f.CreateChunks(); }
-        public void Rebuild() { foreach (Frame f in Frames) if (f != null) f.Rebuild(); }
 
         public void ChangeCollisionMode(CollisionMode mode)
         {
             CollisionMode = mode;
             foreach (Frame f in Frames) if (f != null) f.GenerateMeshColliders();
         }
-
-        public void UpdatePivot() { foreach (Frame f in Frames) if (f != null) f.transform.localPosition = -Pivot; }
-
-        public void SetFrame(int frame)
-        {
-            if (frame < 0 || frame >= NumFrames) return;
-            CurrentFrame = frame;
-            for (int i = 0; i < Frames.Count; i++) Frames[i].gameObject.SetActive(i == frame);
-        }
-        public void NextFrame() { if (NumFrames > 1) SetFrame((CurrentFrame + 1) % NumFrames); }
-        public void PrevFrame() { if (NumFrames > 1) SetFrame((CurrentFrame + NumFrames - 1) % NumFrames); }
 
         // Hides (State = Hidden, so not Active) every active voxel of the current frame whose centre lies within radius
         // (plus half a voxel, in world units) of position and whose Value passes the filter; returns them with their world positions.
@@ -91,24 +58,6 @@ namespace PicaVoxel
                         frame.SetVoxelStateAtArrayPosition(x, y, z, VoxelState.Hidden);
                     }
             return batch;
-        }
-
-        // Leaves the volume's voxels as particles; with actuallyDestroyVoxels, hides them.
-        public void Destruct(float particleVelocity, bool actuallyDestroyVoxels)
-        {
-            Frame frame = GetCurrentFrame();
-            if (frame.Voxels == null) return;
-            Batch batch = new Batch(this);
-            for (int z = 0; z < frame.ZSize; z++)
-                for (int y = 0; y < frame.YSize; y++)
-                    for (int x = 0; x < frame.XSize; x++)
-                    {
-                        Voxel v = frame.Voxels[frame.GetArrayIndex(x, y, z)];
-                        if (!v.Active) continue;
-                        batch.Add(v, x, y, z, frame.GetVoxelWorldPosition(x, y, z));
-                        if (actuallyDestroyVoxels) frame.SetVoxelStateAtArrayPosition(x, y, z, VoxelState.Hidden);
-                    }
-            if (batch.Voxels.Count > 0) VoxelParticleSystem.Instance.SpawnBatch(batch, p => (p - transform.position).normalized * particleVelocity);
         }
 
         // Not PicaVoxel's API: the host's factory for placeholder art. A Volume GameObject named name (under parent, if

@@ -195,12 +195,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         static float s_TimeScale = 1f;
         public static float timeScale
         {
@@ -258,16 +254,10 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(FromName(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(FromName(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(FromName(name)); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool anyKey { get { return s_Held.Count > 0; } }
-        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
         public static Vector3 mousePosition { get; set; } = new Vector3(960f, 540f, 0f);
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 
         public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
         public static float GetAxisRaw(string axisName)
@@ -284,19 +274,6 @@ namespace UnityEngine
                 case "Fire2": return GetKey(KeyCode.Mouse1) || GetKey(KeyCode.LeftAlt) ? 1f : 0f;
                 default: throw new ArgumentException("Input Axis " + axisName + " is not setup.");
             }
-        }
-        public static bool GetButton(string buttonName) { return GetAxisRaw(buttonName) != 0f; }
-
-        static KeyCode FromName(string name)
-        {
-            string n = name.Replace(" ", "");
-            if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
-            if (n.EndsWith("shift") || n.EndsWith("ctrl") || n.EndsWith("alt"))
-                n = n.Replace("ctrl", "control");
-            if (n == "enter") n = "return";
-            if (n == "up" || n == "down" || n == "left" || n == "right") n += "arrow";
-            foreach (KeyCode k in Enum.GetValues(typeof(KeyCode))) if (string.Equals(k.ToString(), n, StringComparison.OrdinalIgnoreCase)) return k;
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
 
         // Not Unity: what the host sets for the coming frame.
@@ -322,7 +299,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum CursorLockMode { None = 0, Locked = 1 }
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
@@ -342,7 +319,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static float dpi { get { return 96f; } }
         public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
         public static Resolution[] resolutions
         {
@@ -353,7 +329,6 @@ namespace UnityEngine
         }
         static Resolution R(int w, int h) { return new Resolution { width = w, height = h, refreshRate = 60 }; }
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) { SetResolution(width, height, fullscreen); }
     }
 
     public static class QualitySettings
@@ -363,12 +338,9 @@ namespace UnityEngine
         public static int GetQualityLevel() { return s_Level; }
         public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Math.Max(0, Math.Min(index, names.Length - 1)); }
-        public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16 }
 
     public static class Application
     {
@@ -381,14 +353,6 @@ namespace UnityEngine
 
         // Settable by the host (not Unity).
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "CloneDrone");
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string loadedLevelName { get; set; } = "Gameplay";
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
-        public static string version { get; set; } = "1.0";
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
         public static void OpenURL(string url) { URLOpened?.Invoke(url); }
         public static void Quit() { QuitRequested?.Invoke(); }
@@ -410,34 +374,16 @@ namespace UnityEngine
         static string Trace() { return new StackTrace(2, false).ToString(); }
         static string Str(object message) { return message == null ? "Null" : message.ToString(); }
         public static void Log(object message) { Application.CallLog(Str(message), Trace(), LogType.Log); }
-        public static void Log(object message, Object context) { Application.CallLog(Str(message), Trace(), LogType.Log); }
-        public static void LogFormat(string format, params object[] args) { Application.CallLog(string.Format(format, args), Trace(), LogType.Log); }
         public static void LogWarning(object message) { Application.CallLog(Str(message), Trace(), LogType.Warning); }
-        public static void LogWarning(object message, Object context) { Application.CallLog(Str(message), Trace(), LogType.Warning); }
         public static void LogError(object message) { Application.CallLog(Str(message), Trace(), LogType.Error); }
-        public static void LogError(object message, Object context) { Application.CallLog(Str(message), Trace(), LogType.Error); }
-        public static void LogErrorFormat(string format, params object[] args) { Application.CallLog(string.Format(format, args), Trace(), LogType.Error); }
-        public static void LogException(Exception exception) { EngineLoop.LogException(exception); }
-        public static void LogException(Exception exception, Object context) { EngineLoop.LogException(exception); }
-        public static void Assert(bool condition) { if (!condition) Application.CallLog("Assertion failed", Trace(), LogType.Assert); }
-        public static void Assert(bool condition, object message) { if (!condition) Application.CallLog(Str(message), Trace(), LogType.Assert); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
-        public static bool isDebugBuild { get { return false; } }
     }
 
     public class TextAsset : Object
     {
         byte[] m_Bytes;
         string m_Text;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Text = text; m_Bytes = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(string text, byte[] bytes) { m_Text = text; m_Bytes = bytes; }
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return m_Bytes; } }
         public override string ToString() { return m_Text; }
     }
 
@@ -492,7 +438,6 @@ namespace UnityEngine
             s_Registered[path] = made;
             return made;
         }
-        public static void UnloadUnusedAssets() { }
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
             var r = new List<Object>();

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -24,8 +23,6 @@ namespace UnityEngine
             get { return this is Component c ? (c.m_GameObject is null ? null : c.m_GameObject.m_Name) : m_Name; }
             set { if (this is Component c) { if (!(c.m_GameObject is null)) c.m_GameObject.m_Name = value; } else m_Name = value; }
         }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_Id; }
         public override int GetHashCode() { return m_Id; }
         public override bool Equals(object other) { return other is Object o ? this == o : (other == null && m_Destroyed); }
         public override string ToString() { return m_Destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
@@ -43,15 +40,7 @@ namespace UnityEngine
         internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.m_Id = --s_NextId; o.m_Destroyed = false; return o; }
 
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, false, default, default); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, false, true, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, false, true, position, rotation); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, false, default, default); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, false, default, default); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
@@ -59,10 +48,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             EngineLoop.s_DestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0f, t)));
         }
-        public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineLoop.DestroyNow(obj); }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -117,8 +102,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-        public bool CompareTag(string tag) { return this.tag == tag; }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy
         {
@@ -220,19 +203,12 @@ namespace UnityEngine
             foreach (var c in m_Components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components) if (c.GetType().Name == type) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var r = new List<T>();
             foreach (var c in m_Components) if (c is T t) r.Add(t);
             return r.ToArray();
         }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) { return Collect<Component>(type, false, false, false).ToArray(); }
 
         internal List<T> Collect<T>(Type type, bool children, bool parents, bool includeInactive)
         {
@@ -259,19 +235,11 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { var r = Collect<T>(typeof(T), true, false, includeInactive); return r.Count > 0 ? r[0] : default(T); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { var r = Collect<Component>(type, true, false, includeInactive); return r.Count > 0 ? r[0] : null; }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(typeof(T), true, false, includeInactive).ToArray(); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(Collect<T>(typeof(T), true, false, includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect<Component>(type, true, false, includeInactive).ToArray(); }
-        public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool includeInactive) { var r = Collect<T>(typeof(T), false, true, includeInactive); return r.Count > 0 ? r[0] : default(T); }
-        public Component GetComponentInParent(Type type) { var r = Collect<Component>(type, false, true, false); return r.Count > 0 ? r[0] : null; }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Collect<T>(typeof(T), false, true, includeInactive).ToArray(); }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -281,43 +249,6 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = m_Transform; !(t is null); t = t.m_Parent) t.m_GameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            var list = new List<GameObject>();
-            CollectTree(list, true);
-            foreach (var go in list) if (go.activeInHierarchy) go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public static GameObject Find(string name)
-        {
-            string path = name.TrimStart('/');
-            int slash = path.IndexOf('/');
-            foreach (var go in EngineLoop.s_Objects.ToArray())
-            {
-                if (go.m_Destroyed || !go.activeInHierarchy) continue;
-                if (slash < 0) { if (go.m_Name == path) return go; }
-                else if (go.m_Transform.m_Parent is null && go.m_Name == path.Substring(0, slash))
-                {
-                    Transform t = go.m_Transform.Find(path.Substring(slash + 1));
-                    if (!(t is null) && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
-                }
-            }
-            return null;
-        }
-        public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var r = new List<GameObject>();
-            foreach (var go in EngineLoop.s_Objects) if (!go.m_Destroyed && go.activeInHierarchy && go.tag == tag) r.Add(go);
-            return r.ToArray();
-        }
     }
 
     public class Component : Object
@@ -326,36 +257,15 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject is null ? null : m_GameObject.transform; } }
         public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-        public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
-        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { return m_GameObject.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { m_GameObject.GetComponentsInChildren(includeInactive, result); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(false); }
-        public T GetComponentInParent<T>(bool includeInactive) { return m_GameObject.GetComponentInParent<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessageUpwards(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
     }
 
     public class Behaviour : Component
@@ -371,7 +281,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) mb.EnabledChanged();
             }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && !(m_GameObject is null) && m_GameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -391,15 +300,10 @@ namespace UnityEngine
             else if (m_Live) { m_Live = false; Messages.Send(this, "OnDisable"); }
         }
 
-        public bool useGUILayout { get; set; } = true;
         public static void print(object message) { Debug.Log(message); }
 
         public void Invoke(string methodName, float time) { EngineLoop.s_Invokes.Add(new EngineLoop.Invocation { Target = this, Method = methodName, Due = Time.time + time }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.s_Invokes.Add(new EngineLoop.Invocation { Target = this, Method = methodName, Due = Time.time + time, Rate = repeatRate }); }
         public void CancelInvoke() { foreach (var i in EngineLoop.s_Invokes) if (i.Target == (object)this) i.Cancelled = true; }
-        public void CancelInvoke(string methodName) { foreach (var i in EngineLoop.s_Invokes) if (i.Target == (object)this && i.Method == methodName) i.Cancelled = true; }
-        public bool IsInvoking() { foreach (var i in EngineLoop.s_Invokes) if (i.Target == (object)this && !i.Cancelled) return true; return false; }
-        public bool IsInvoking(string methodName) { foreach (var i in EngineLoop.s_Invokes) if (i.Target == (object)this && !i.Cancelled && i.Method == methodName) return true; return false; }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
         Coroutine StartCoroutine(IEnumerator routine, string methodName)
@@ -416,24 +320,13 @@ namespace UnityEngine
             Coroutine.Step(co);
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Messages.Find(GetType(), methodName, value != null);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
-            return e == null ? null : StartCoroutine(e, methodName);
-        }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in EngineLoop.s_Coroutines) if (c.m_Owner == (object)this && c.m_Routine == routine) c.m_Done = true; }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == (object)this) routine.m_Done = true; }
-        public void StopCoroutine(string methodName) { foreach (var c in EngineLoop.s_Coroutines) if (c.m_Owner == (object)this && c.m_MethodName == methodName) c.m_Done = true; }
         public void StopAllCoroutines() { foreach (var c in EngineLoop.s_Coroutines) if (c.m_Owner == (object)this) c.m_Done = true; }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -441,22 +334,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float m_Until;
-        public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_Until; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_P; public WaitUntil(Func<bool> predicate) { m_P = predicate; }
-        public override bool keepWaiting { get { return !m_P(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_P; public WaitWhile(Func<bool> predicate) { m_P = predicate; }
-        public override bool keepWaiting { get { return m_P(); } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -537,10 +414,6 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return m_IsDone; } }
-        public float progress { get { return m_IsDone ? 1f : 0f; } }
-        public string error { get { return m_IsDone ? m_Error : null; } }
-        public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
         public string text { get { return m_IsDone && m_Bytes != null ? System.Text.Encoding.UTF8.GetString(m_Bytes) : ""; } }
         public override bool keepWaiting { get { return !m_IsDone; } }
         public void Dispose() { if (!m_IsDone) m_Cancel.Cancel(); }
@@ -646,7 +519,6 @@ namespace UnityEngine
             go.m_ActiveSelf = src.m_ActiveSelf;
             go.tag = src.tag;
             go.layer = src.layer;
-            go.hideFlags = src.hideFlags;
             map[src] = go;
             foreach (var c in src.m_Components)
             {
@@ -779,24 +651,13 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class PropertyAttribute : Attribute { }
     public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    public sealed class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
-    public sealed class MultilineAttribute : PropertyAttribute { public readonly int lines; public MultilineAttribute() { lines = 3; } public MultilineAttribute(int lines) { this.lines = lines; } }
-    public sealed class TextAreaAttribute : PropertyAttribute { public readonly int minLines, maxLines; public TextAreaAttribute() { minLines = 3; maxLines = 3; } public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 }
