@@ -87,4 +87,28 @@ public class CombatTests
             Assert.False(player.IsJetpackEngaged());
         }
     }
+
+    [Fact]
+    public void ASwordStrikeMeetingABlockingSwordBouncesOffAndTheBlockerBlocks()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
+            "{\"PlayerUpgrades\":{\"BlockSwords\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
+            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        {
+            game.StartStoryRound();
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            game.Run("anim " + game.Session.PathOf(enemy.GetCharacterModel().UpperAnimator.transform) + " OnSwordSwingStarted");
+            Assert.True(enemy.IsSwingingSword());
+
+            string enemyBlockArea = game.Session.PathOf(enemy.GetComponentInChildren<SwordBlockArea>().transform);
+            string playerBlockArea = game.Session.PathOf(player.GetComponentInChildren<SwordBlockArea>().transform);
+            string clash = game.Run("trigger " + enemyBlockArea + " " + playerBlockArea);
+            Assert.Contains("sound SwordBlocks", clash);
+            Assert.False(enemy.IsSwingingSword());
+            int playerState = player.GetCurrentAnimatorStateInfo().fullPathHash;
+            Assert.True(playerState == Animator.StringToHash("Base Layer.BlockUpLeft") || playerState == Animator.StringToHash("Base Layer.BlockUpRight"));
+            Assert.True(player.IsAlive() && enemy.IsAlive());
+        }
+    }
 }
