@@ -111,4 +111,26 @@ public class CombatTests
             Assert.True(player.IsAlive() && enemy.IsAlive());
         }
     }
+
+    [Fact]
+    public void AMortarShellThatLandsExplodesIntoShrapnelAndKnocksDownWhoIsNear()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
+            "{\"PlayerUpgrades\":{},\"CurentLevelID\":\"Story6\",\"LevelIDsBeatenThisPlaythrough\":[\"Story1\",\"Story2\",\"Story3\",\"Story4\",\"Story5\"],"
+            + "\"LevelPrefabsBeatenThisPlaythrough\":[],\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        {
+            game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked", "wait 3", "trigger ArenaLiftManager/Lift Player", "wait 7");
+            Assert.Contains("sound MortarFire", game.Run("click GameUIRoot/TutorialOverlay OnOKClicked", "wait 10"));
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            MortarProjectile shell = Object.FindObjectOfType<MortarProjectile>();
+            shell.transform.position = player.transform.position + new Vector3(1f, 0f, 0f);
+
+            string landed = game.Run("collide " + game.Session.PathOf(shell.transform) + " Player", "wait 3");
+            Assert.Contains("sound MortarProjectileLand", landed);
+            Assert.Contains("sound MortarExplosion", landed);
+            Assert.True(player.HasFallenDown());
+            Assert.NotEmpty(Object.FindObjectsOfType<BulletProjectile>());
+            Assert.False(shell.gameObject.activeSelf);
+        }
+    }
 }
