@@ -123,6 +123,7 @@ public class CombatTests
             Assert.Contains("sound MortarFire", game.Run("click GameUIRoot/TutorialOverlay OnOKClicked", "wait 10"));
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
             MortarProjectile shell = Object.FindObjectOfType<MortarProjectile>();
+            Object.FindObjectOfType<AIMortarWalkerController>().enabled = false;
             shell.transform.position = player.transform.position + new Vector3(1f, 0f, 0f);
 
             string landed = game.Run("collide " + game.Session.PathOf(shell.transform) + " Player", "wait 3");
@@ -131,6 +132,27 @@ public class CombatTests
             Assert.True(player.HasFallenDown());
             Assert.NotEmpty(Object.FindObjectsOfType<BulletProjectile>());
             Assert.False(shell.gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void AKickInTheAirKnocksDownTheRobotAheadAndCostsEnergy()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
+            "{\"PlayerUpgrades\":{\"KickUnlock\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
+            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        {
+            game.StartStoryRound();
+            game.Run("wait 1");
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            enemy.GetComponent<AIController>().enabled = false;
+            enemy.transform.position = player.transform.position + player.transform.forward * 1.5f;
+
+            game.Run("key Space", "frames 2", "hold W", "key Space", "frames 2", "release W");
+            Assert.True(enemy.HasFallenDown());
+            Assert.False(player.HasFallenDown());
+            Assert.True(player.GetEnergySource().GetCurrentEnergy() < 1f);
         }
     }
 }
