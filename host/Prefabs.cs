@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace CloneDroneHost
 {
-    public partial class Prefabs
+    public class Prefabs
     {
         public Transform Root;
 
@@ -45,9 +45,7 @@ namespace CloneDroneHost
             return prefabs;
         }
 
-        partial void build();
-
-        partial void build()
+        void build()
         {
             buildProjectilesAndEffects();
             FloorTriggerProbe = Kit.Add<FloorTriggerProbe>("FloorTriggerProbe", Root);
