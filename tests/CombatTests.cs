@@ -39,9 +39,7 @@ public class CombatTests
     [Fact]
     public void AnArrowShotAtARobotCutsThroughItsHeadAndCostsEnergy()
     {
-        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
-            "{\"PlayerUpgrades\":{\"BowUnlock\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
-            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"BowUnlock\":1}", "Story1")))
         {
             game.StartStoryRound();
             game.Run("wait 1", "key Alpha2");
@@ -69,9 +67,7 @@ public class CombatTests
     [Fact]
     public void TheJetpackCarriesThePlayerForwardOnItsEnergyUntilItRunsOut()
     {
-        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
-            "{\"PlayerUpgrades\":{\"Jetpack\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
-            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"Jetpack\":1}", "Story1")))
         {
             game.StartStoryRound();
             game.Run("wait 2");
@@ -91,9 +87,7 @@ public class CombatTests
     [Fact]
     public void ASwordStrikeMeetingABlockingSwordBouncesOffAndTheBlockerBlocks()
     {
-        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
-            "{\"PlayerUpgrades\":{\"BlockSwords\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
-            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"BlockSwords\":1}", "Story1")))
         {
             game.StartStoryRound();
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
@@ -115,12 +109,10 @@ public class CombatTests
     [Fact]
     public void AMortarShellThatLandsExplodesIntoShrapnelAndKnocksDownWhoIsNear()
     {
-        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
-            "{\"PlayerUpgrades\":{},\"CurentLevelID\":\"Story6\",\"LevelIDsBeatenThisPlaythrough\":[\"Story1\",\"Story2\",\"Story3\",\"Story4\",\"Story5\"],"
-            + "\"LevelPrefabsBeatenThisPlaythrough\":[],\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story6", "Story1", "Story2", "Story3", "Story4", "Story5")))
         {
-            game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked", "wait 3", "trigger ArenaLiftManager/Lift Player", "wait 7");
-            Assert.Contains("sound MortarFire", game.Run("click GameUIRoot/TutorialOverlay OnOKClicked", "wait 10"));
+            game.RideIntoTheArena();
+            Assert.Contains("sound MortarFire", game.Run("wait 10"));
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
             MortarProjectile shell = Object.FindObjectOfType<MortarProjectile>();
             Object.FindObjectOfType<AIMortarWalkerController>().enabled = false;
@@ -138,9 +130,7 @@ public class CombatTests
     [Fact]
     public void AKickInTheAirKnocksDownTheRobotAheadAndCostsEnergy()
     {
-        using (TestGame game = new TestGame(prepareDataFolder: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "StoryModeData.json"),
-            "{\"PlayerUpgrades\":{\"KickUnlock\":1},\"CurentLevelID\":\"Story1\",\"LevelIDsBeatenThisPlaythrough\":[],\"LevelPrefabsBeatenThisPlaythrough\":[],"
-            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}")))
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"KickUnlock\":1}", "Story1")))
         {
             game.StartStoryRound();
             game.Run("wait 1");

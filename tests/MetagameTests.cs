@@ -3,26 +3,12 @@ using Xunit;
 
 public class MetagameTests
 {
-    // A story playthrough saved with the levels before `levelID` won.
-    private static void saveStoryAt(string folder, string levelID, params string[] levelsWon)
-    {
-        File.WriteAllText(Path.Combine(folder, "StoryModeData.json"),
-            "{\"PlayerUpgrades\":{},\"CurentLevelID\":\"" + levelID + "\",\"LevelIDsBeatenThisPlaythrough\":[\"" + string.Join("\",\"", levelsWon) + "\"],"
-            + "\"LevelPrefabsBeatenThisPlaythrough\":[],\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}");
-    }
-
-    private static void rideIntoTheArena(TestGame game)
-    {
-        game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked", "wait 3", "trigger ArenaLiftManager/Lift Player", "wait 7");
-        game.Run("click GameUIRoot/TutorialOverlay OnOKClicked");
-    }
-
     [Fact]
     public void TheEmperorArrivesAtTheLevelThatTriggersItAndHisRobotsFlyIn()
     {
-        using (TestGame game = new TestGame(prepareDataFolder: folder => saveStoryAt(folder, "Story4", "Story1", "Story2", "Story3")))
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story4", "Story1", "Story2", "Story3")))
         {
-            rideIntoTheArena(game);
+            game.RideIntoTheArena();
             Assert.Contains("enemies alive: 2", game.State());
             Assert.Empty(CharacterTracker.Instance.GetEnemyCharacters().FindAll(enemy => enemy.gameObject.activeSelf));
 
@@ -36,9 +22,9 @@ public class MetagameTests
     [Fact]
     public void AtTheGarbageEscapeLevelTheGhostLowersTheForcefieldAndTheHumanEscapes()
     {
-        using (TestGame game = new TestGame(prepareDataFolder: folder => saveStoryAt(folder, "Story5", "Story1", "Story2", "Story3", "Story4")))
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story5", "Story1", "Story2", "Story3", "Story4")))
         {
-            rideIntoTheArena(game);
+            game.RideIntoTheArena();
             game.KillEnemies();
             string ghost = game.Run("wait 25", "show", "state");
             Assert.Contains("sound GhostLowerForcefield0", ghost);

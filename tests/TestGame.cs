@@ -26,6 +26,16 @@ public sealed class TestGame : IDisposable
         Session.Start();
     }
 
+    // Prepares a data folder with a story playthrough saved at `levelID`, the levels before it won, and the
+    // player's upgrades as JSON (e.g. {"BowUnlock":1}).
+    public static Action<string> SavedStory(string upgrades, string levelID, params string[] levelsWon)
+    {
+        return folder => File.WriteAllText(Path.Combine(folder, "StoryModeData.json"),
+            "{\"PlayerUpgrades\":" + upgrades + ",\"CurentLevelID\":\"" + levelID + "\",\"LevelIDsBeatenThisPlaythrough\":["
+            + string.Join(",", levelsWon.Select(level => "\"" + level + "\"")) + "],\"LevelPrefabsBeatenThisPlaythrough\":[],"
+            + "\"HumanFacts\":{\"FirstName\":\"Ada\",\"LastName\":\"Byron\",\"Occupation\":\"Pilot\",\"Age\":36,\"FavouriteColorIndex\":1}}");
+    }
+
     // Runs the commands and returns what the game printed meanwhile.
     public string Run(params string[] commands)
     {
@@ -49,9 +59,11 @@ public sealed class TestGame : IDisposable
         Run("click GameUIRoot/TutorialOverlay OnOKClicked");
     }
 
-    public string[] EnemyPaths()
+    // A saved game past the first level starts in the upgrade room: straight onto the lift and into the arena.
+    public void RideIntoTheArena()
     {
-        return CharacterTracker.Instance.GetEnemyCharacters().Select(enemy => "LevelSpecificWorldRoot/" + enemy.name).Distinct().ToArray();
+        Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked", "wait 3", "trigger ArenaLiftManager/Lift Player", "wait 7");
+        Run("click GameUIRoot/TutorialOverlay OnOKClicked");
     }
 
     // Kills every enemy of the round (as the debug menu's button does, one by one).
