@@ -56,6 +56,7 @@ public class SettingsManager : Singleton<SettingsManager>
             _data.SoundVolume = DefaultSoundVolume;
             _data.MusicVolume = DefaultMusicVolume;
             _data.CommentatorVolume = DefaultCommentatorVolume;
+            _data.HasMigratedFrom04 = true;
             saveData();
         }
         _screenWidthLastFrame = Screen.currentResolution.width;
