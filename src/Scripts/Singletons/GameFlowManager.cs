@@ -253,6 +253,10 @@ public class GameFlowManager : Singleton<GameFlowManager>
 
     public void ResetMetagameProgress()
     {
+        if (_gameMode == GameMode.None)
+        {
+            _gameMode = GameMode.Story;
+        }
         MetagameProgressManager.Instance.ResetProgress();
         SettingsManager.Instance.ResetData();
         ResetGameAndSpawnHuman();
