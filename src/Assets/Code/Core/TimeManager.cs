@@ -65,7 +65,7 @@ public class TimeManager : Singleton<TimeManager>
 		{
 			float realTimeDeltaTime = Time.realtimeSinceStartup - _lastRealTimeSinceStartup;
 			_timeUntilTimescaleRestored -= realTimeDeltaTime;
-			if (_timeUntilTimescaleRestored <= 0.0f)
+			if (_timeUntilTimescaleRestored <= 0.0f && !Singleton<ErrorManager>.Instance.HasCrashed())
 			{
 				_hasDistortedTimeScale = false;
 				Time.timeScale = 1.0f;
