@@ -270,9 +270,10 @@ namespace CloneDroneHost
             {
                 return;
             }
+            string levelName = _levelToLoad;
             _levelToLoad = null;
             EngineLoop.UnloadScene();
-            _scene = GameplayScene.Build(_prefabs, _settings);
+            _scene = levelName == SplashScene.RootName ? SplashScene.Build() : GameplayScene.Build(_prefabs, _settings);
         }
 
         // A speech clip lasts as long as its sentence takes its speaker to say; other missing clips are short.
@@ -322,6 +323,11 @@ namespace CloneDroneHost
 
         private void onLevelLoadRequested(string levelName)
         {
+            if (levelName != GameplayScene.RootName && levelName != SplashScene.RootName)
+            {
+                Debug.LogError("Scene '" + levelName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                return;
+            }
             _levelToLoad = levelName;
         }
 
