@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -106,7 +107,7 @@ namespace CloneDroneHost
                 case "button": Input.PressMouseButton(int.Parse(arg1)); Frame(); break;
                 case "click": click(Find(arg1), arg2, words.Length > 3 ? words[3] : null); break;
                 case "set": setValue(Find(arg1), arg2); break;
-                case "anim": deliver(() => Find(arg1).SendMessage(arg2, SendMessageOptions.DontRequireReceiver)); break;
+                case "anim": GameObject animated = Find(arg1); deliver(() => animated.SendMessage(arg2, SendMessageOptions.DontRequireReceiver)); break;
                 case "trigger": sendBothWays(arg1, arg2, "OnTriggerEnter", (a, b) => collider(b)); break;
                 case "collide": sendBothWays(arg1, arg2, "OnCollisionEnter", (a, b) => new Collision(collider(b))); break;
                 case "show": Show(); break;
@@ -203,8 +204,9 @@ namespace CloneDroneHost
                     continue;
                 }
                 ParameterInfo[] parameters = method.GetParameters();
+                Type parameterType = parameters.Length == 0 ? null : parameters[0].ParameterType;
                 object[] arguments = parameters.Length == 0 ? new object[0]
-                    : new[] { Convert.ChangeType(argument, parameters[0].ParameterType, CultureInfo.InvariantCulture) };
+                    : new[] { parameterType.IsEnum ? Enum.Parse(parameterType, argument, true) : Convert.ChangeType(argument, parameterType, CultureInfo.InvariantCulture) };
                 deliver(() => method.Invoke(behaviour, arguments));
                 return;
             }
@@ -238,14 +240,21 @@ namespace CloneDroneHost
         {
             GameObject a = Find(pathA);
             GameObject b = Find(pathB);
-            deliver(() => a.SendMessage(message, argument(a, b), SendMessageOptions.DontRequireReceiver));
-            deliver(() => b.SendMessage(message, argument(b, a), SendMessageOptions.DontRequireReceiver));
+            object toA = argument(a, b);
+            object toB = argument(b, a);
+            deliver(() => a.SendMessage(message, toA, SendMessageOptions.DontRequireReceiver));
+            deliver(() => b.SendMessage(message, toB, SendMessageOptions.DontRequireReceiver));
         }
 
         private static Collider collider(GameObject target)
         {
             Collider found = target.GetComponent<Collider>();
-            return found != null ? found : target.GetComponentInChildren<Collider>();
+            found = found != null ? found : target.GetComponentInChildren<Collider>();
+            if (found == null)
+            {
+                throw new ArgumentException(target.name + " has no collider");
+            }
+            return found;
         }
 
         private void deliver(Action action)
@@ -258,7 +267,7 @@ namespace CloneDroneHost
                 }
                 catch (TargetInvocationException invocation)
                 {
-                    throw invocation.InnerException;
+                    ExceptionDispatchInfo.Capture(invocation.InnerException).Throw();
                 }
             });
             loadRequestedLevel();
