@@ -343,8 +343,11 @@ namespace CloneDroneHost
 
         static void BuildUpgradeStation(Transform sceneRoot, Transform uiRoot)
         {
-            UpgradeStation station = Kit.Add<UpgradeStation>("UpgradeStation", sceneRoot, new Vector3(0f, -20f, -36f));
+            // It faces the room along x: the player it lets go faces it and is kicked back into the room along x, at its z
+            // (UpgradeStation.ReleasePlayerAfterUpgrade). No spot of the room comes within its reach by the lift's ride.
+            UpgradeStation station = Kit.Add<UpgradeStation>("UpgradeStation", sceneRoot, new Vector3(-4.5f, -20f, -35f));
             Transform root = station.transform;
+            root.localEulerAngles = new Vector3(0f, 90f, 0f);
             station.PressETarget = Kit.Point("PressETarget", root, new Vector3(0f, 0f, 3f));
             station.MaxActivationDistance = 2.5f;
             station.FacePlayerHash = Kit.Hash(0.5f);
