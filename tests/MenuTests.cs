@@ -22,6 +22,44 @@ public class MenuTests
     }
 
     [Fact]
+    public void TheCommentatorVolumeSurvivesTwoRestarts()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.Run("click GameUIRoot/TitleScreenUI OnOptionsButtonClicked", "wait 1",
+                "set GameUIRoot/SettingsMenu/CommentatorsVolume 0.6", "click GameUIRoot/SettingsMenu OnCommentatorsVolumeChanged");
+            game.Restart();
+            game.Restart();
+            Assert.Matches("sound Name_\\w+ volume 0.6", game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked", "wait 3"));
+        }
+    }
+
+    [Fact]
+    public void ResettingTheGameDataFromTheTitleStartsAFreshStoryGame()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"BowUnlock\":1}", "Story3", "Story1", "Story2")))
+        {
+            game.Run("click GameUIRoot/TitleScreenUI OnOptionsButtonClicked", "wait 1");
+            string printed = game.Run("click GameUIRoot/SettingsMenu OnResetGameDataClicked", "wait 3", "state");
+            Assert.DoesNotContain("error", printed);
+            Assert.Contains("mode: Story", printed);
+            Assert.Contains("level: Story1", printed);
+            Assert.Contains("lift: StartArea", printed);
+        }
+    }
+
+    [Fact]
+    public void TheSplashPlaysItsSoundsAndGoesOnToTheTitleScreen()
+    {
+        using (TestGame game = new TestGame())
+        {
+            string played = game.Run("load Splash", "anim AlladorSplash PlayWhooshSound", "anim AlladorSplash PlayBarkSound", "anim AlladorSplash PlayZapSound");
+            Assert.Matches("sound Whoosh .*\\s+sound Bark .*\\s+sound Zap ", played);
+            Assert.Contains("GameUIRoot/TitleScreenUI", game.Run("anim AlladorSplash GoToNextScene", "frames 1", "show"));
+        }
+    }
+
+    [Fact]
     public void TheEscMenuPausesAndItsMainMenuButtonReloadsTheSceneToTheTitle()
     {
         using (TestGame game = new TestGame())

@@ -11,7 +11,7 @@ public sealed class TestGame : IDisposable
     private readonly StringWriter _output = new StringWriter();
     private readonly UpdateServer _updateServer;
     public readonly string DataFolder;
-    public readonly GameSession Session;
+    public GameSession Session { get; private set; }
 
     public TestGame(string latestVersion = "0.9.2", Action<string> prepareDataFolder = null)
     {
@@ -22,8 +22,20 @@ public sealed class TestGame : IDisposable
             prepareDataFolder(DataFolder);
         }
         _updateServer = new UpdateServer(latestVersion);
+        start();
+    }
+
+    private void start()
+    {
         Session = new GameSession(new HostSettings { DataFolder = DataFolder, UpdateUrl = _updateServer.Url }, _output);
         Session.Start();
+    }
+
+    // Quits and starts the game again with the same data folder.
+    public void Restart()
+    {
+        Session.Dispose();
+        start();
     }
 
     // Prepares a data folder with a story playthrough saved at `levelID`, the levels before it won, and the
