@@ -258,17 +258,17 @@ namespace CloneDroneHost
 
             model.SwordTransform = at("Sword", rightArm, 0.5f, 1.15f, 0.15f);
             model.SwordTransform.gameObject.AddComponent<WeaponModel>().WeaponType = WeaponType.Sword;
-            model.SwordHitArea = blade(Kit.Add<SwordHitArea>("SwordHitArea", model.SwordTransform), new Vector3(0f, 0.05f, 0.2f), new Vector3(0f, 0.05f, 1.3f));
+            model.SwordHitArea = blade(Kit.Add<SwordHitArea>("SwordHitArea", model.SwordTransform), new Vector3(0f, 0.05f, 0.2f), new Vector3(0f, 0.05f, 1.6f));
             SwordBlockArea block = Kit.Add<SwordBlockArea>("SwordBlockArea", model.SwordTransform);
             block.SwordHitArea = model.SwordHitArea;
             BoxCollider blockBox = block.gameObject.AddComponent<BoxCollider>();
-            blockBox.isTrigger = true; blockBox.center = new Vector3(0f, 0.05f, 0.75f);
-            blockBox.size = new Vector3(0.3f, 0.3f, 1.2f);
+            blockBox.isTrigger = true; blockBox.center = new Vector3(0f, 0.05f, 0.9f);
+            blockBox.size = new Vector3(0.3f, 0.3f, 1.5f);
 
             model.BowTransform = at("Bow", leftArm, -0.55f, 1.15f, 0.15f);
             model.BowTransform.gameObject.AddComponent<WeaponModel>().WeaponType = WeaponType.Bow;
             model.BowTransform.gameObject.SetActive(false);
-            model.ArrowHolder = at("ArrowHolder", model.BowTransform, -0.45f, 1.3f, 0.4f);
+            model.ArrowHolder = at("ArrowHolder", model.BowTransform, 0f, 1.3f, 0.4f);
             model.ArrowHolder.gameObject.SetActive(false);
 
             model.JetpackVFX = at("Jetpack", model.TorsoTransform, 0f, 1.4f, -0.3f).gameObject.AddComponent<JetpackVFX>();
@@ -339,7 +339,7 @@ namespace CloneDroneHost
             ai.WaitBetweenJumps = Kit.Range(6f, 12f); ai.JumpKickFrequency = Kit.Range(0.3f, 0.8f);
             ai.StrafeDuration = Kit.Range(0.5f, 1.5f); ai.WaitbetweenStrafes = Kit.Range(3f, 6f);
             ai.WaitbetweenJetpacks = Kit.Range(8f, 15f); ai.AllowStrafing = strafes;
-            ai.RunForwardUntilRange = 2.5f; ai.MaxRangeToAttack = 4f;
+            ai.RunForwardUntilRange = 1.5f; ai.MaxRangeToAttack = 4f;   // its blade reaches 1.75 m ahead, into the one it stops by
             return enemy;
         }
 
@@ -354,7 +354,8 @@ namespace CloneDroneHost
             ai.WaitBetweenAttacks = predictive ? Kit.Range(1.5f, 3f) : Kit.Range(2f, 4f);
             ai.WaitBetweenJumps = Kit.Range(8f, 15f); ai.JumpKickFrequency = Kit.Range(0.3f, 0.8f);
             ai.AttackDuration = Kit.Range(0.6f, 1.2f);   // at least 0.2 s: a shorter draw takes a path that needs a camera animator
-            ai.AimHeightRange = Kit.Range(0.8f, 1.6f); ai.RandomAimError = new Vector3(0.5f, 0.3f, 0.5f);
+            // The arrow flies from the arrow holder (1.3 m up) parallel to the aim from the feet: it meets the body at 1.3 to 1.8 m.
+            ai.AimHeightRange = Kit.Range(0f, 0.5f); ai.RandomAimError = new Vector3(0.5f, 0.3f, 0.5f);
             ai.UsePredictiveAiming = predictive; ai.WaitBetweenAimMeasurements = 0.3f;
             ai.StrafeDuration = Kit.Range(0.5f, 1.5f); ai.WaitbetweenStrafes = Kit.Range(3f, 6f);
             ai.AllowStrafing = true; ai.AllowMovingTowardsPlayer = true;
