@@ -299,6 +299,12 @@ namespace CloneDroneHost
             form1.Value = 1.5f;
             Upgrade<SingleValueFloatUpgrade>(all, tree, UpgradeType.GoodForm, 2, form1, "Good Form 2",
                 "Recover your balance much faster.", 20).Value = 2f;
+            BlockProjectilesUpgrade arrows1 = Upgrade<BlockProjectilesUpgrade>(all, tree, UpgradeType.BlockProjectiles, 1, block1, "Block Arrows",
+                "Your sword turns back arrows shot at you from the front.", 15);
+            arrows1.CoveredAngleFromCenter = 60f;
+            BlockProjectilesUpgrade arrows2 = Upgrade<BlockProjectilesUpgrade>(all, tree, UpgradeType.BlockProjectiles, 2, arrows1, "Deflect Arrows",
+                "Blocked arrows fly at the opponent you face.", 15);
+            arrows2.CoveredAngleFromCenter = 60f; arrows2.DeflectAtNearestTarget = true;
 
             UpgradeDescription clone = Upgrade<CloneUpgrade>(all, tree, UpgradeType.Clone, 1, null, "Clone",
                 "A copy of you waits in the upgrade room and takes over when you die.", 10);

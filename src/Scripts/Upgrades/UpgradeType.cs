@@ -11,5 +11,6 @@ public enum UpgradeType
     GetUp,
     BlockSwords,
     UnbalanceOpponent,
-    GoodForm
+    GoodForm,
+    BlockProjectiles
 }
