@@ -166,7 +166,7 @@ namespace CloneDroneHost
             ((BoxCollider)Arrow.GetComponent<Collider>()).size = new Vector3(0.1f, 0.1f, 1f);
             kinematic(Arrow.gameObject);
             Arrow.BladeTransform = Kit.Make("Blade", Arrow.transform, new Vector3(0f, 0f, 0.4f)).transform;
-            Arrow.BladeCutArea = blade(Arrow.BladeTransform.gameObject.AddComponent<BladeCutArea>(), new Vector3(-0.1f, 0f, 0.1f), new Vector3(0.1f, 0f, 0.1f));
+            Arrow.BladeCutArea = blade(Arrow.BladeTransform.gameObject.AddComponent<ArrowBladeCutArea>(), new Vector3(-0.1f, 0f, 0.1f), new Vector3(0.1f, 0f, 0.1f));
 
             MortarShrapnel = Kit.Add<BulletProjectile>("MortarShrapnel", Root);
             MortarShrapnel.Speed = 25f; MortarShrapnel.MaxFlyTime = 2f;

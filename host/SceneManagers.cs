@@ -71,7 +71,7 @@ namespace CloneDroneHost
             attacks.VoxelCutDuration = 0.1f;
             attacks.KickEneryCost = 1f;
             attacks.SwordBlockVFXPrefab = prefabs.SwordBlockVFX;
-            attacks.SwordHitVFXPrefab = prefabs.SwordBlockVFX;
+            attacks.SwordHitVFXPrefab = prefabs.SwordHitVFX;
             attacks.HitColor = new Color(1f, 0.45f, 0.1f);
 
             ProjectileManager projectiles = Manager<ProjectileManager>(sceneRoot);
@@ -89,7 +89,12 @@ namespace CloneDroneHost
             returnToElevator.NumAnnouncementsToStartNagging = 2;
 
             Manager<CameraShaker>(sceneRoot);
-            Manager<SwordLineRenderManager>(sceneRoot).Renderers = new SwordLineRenderer[0];
+            SwordLineRenderManager swordLines = Manager<SwordLineRenderManager>(sceneRoot);
+            swordLines.Renderers = new SwordLineRenderer[4];
+            for (int i = 0; i < swordLines.Renderers.Length; i++)
+            {
+                swordLines.Renderers[i] = Kit.Add<LineRenderer>("SwordLine" + (i + 1), swordLines.transform).gameObject.AddComponent<SwordLineRenderer>();
+            }
             Manager<VoxelMaterialManager>(sceneRoot).PulsingMaterials = new VoxelMaterialGlowPulse[0];
             SeveredVolumeGenerator severed = Manager<SeveredVolumeGenerator>(sceneRoot);
             severed.SeveredPartVelocity = 3f;
