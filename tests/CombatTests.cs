@@ -145,4 +145,87 @@ public class CombatTests
             Assert.True(player.GetEnergySource().GetCurrentEnergy() < 1f);
         }
     }
+
+    [Fact]
+    public void ARobotKnockedOffBalanceSwingsAgainOnceItsAnimatorIsBackAtIdle()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"BlockSwords\":1,\"UnbalanceOpponent\":1}", "Story1")))
+        {
+            game.StartStoryRound();
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            enemy.transform.position = player.transform.position + player.transform.forward * 2f;
+            string upperBody = game.Session.PathOf(enemy.GetCharacterModel().UpperAnimator.transform);
+            game.Run("anim " + upperBody + " OnSwordSwingStarted", "trigger " + game.Session.PathOf(enemy.GetComponentInChildren<SwordBlockArea>().transform)
+                + " " + game.Session.PathOf(player.GetComponentInChildren<SwordBlockArea>().transform));
+
+            Assert.DoesNotContain("sound BeginSwordSwings", game.Run("wait 5"));
+            Assert.Contains("sound BeginSwordSwings", game.Run("play " + upperBody + " \"Base Layer.Idle.Idle_Sword\"", "wait 5"));
+        }
+    }
+
+    [Fact]
+    public void AnArrowBlockedWithTheSwordTurnsBackAndCutsItsShooter()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"BlockSwords\":1,\"BlockProjectiles\":1}", "Story3", "Story1", "Story2")))
+        {
+            game.RideIntoTheArena();
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            Character bowman = CharacterTracker.Instance.GetEnemyCharacters().First(enemy => enemy.GetComponent<AIBowmanController>() != null);
+            ArrowProjectile arrow = null;
+            for (int frame = 0; frame < 600 && arrow == null; frame++)
+            {
+                game.Run("frames 1");
+                arrow = Object.FindObjectsOfType<ArrowProjectile>().FirstOrDefault(shot => shot.transform.parent == LevelSpecificWorldRoot.Instance.transform);
+            }
+            bowman.GetComponent<AIController>().enabled = false;
+            player.transform.eulerAngles = new Vector3(0f, WorldQueries.GetRotationYFromDirection(bowman.transform.position - player.transform.position), 0f);
+            Vector3 flight = arrow.transform.forward;
+            for (int frame = 0; frame < 60 && (arrow.transform.position - player.transform.position).magnitude > 2f; frame++)
+            {
+                game.Run("frames 1");
+            }
+
+            Assert.Contains("sound ArrowHitSword", game.Run("trigger " + game.Session.PathOf(arrow.transform) + " Player"));
+            Assert.True(Vector3.Dot(arrow.transform.forward, flight) < -0.99f);
+            string flyingBack = "";
+            for (int frame = 0; frame < 60 && !flyingBack.Contains("sound ArrowImpactCut"); frame++)
+            {
+                flyingBack += game.Run(aFrameOfTouches(game, arrow.BladeCutArea, bowman));
+            }
+            Assert.Contains("sound ArrowImpactCut", flyingBack);
+        }
+    }
+
+    [Fact]
+    public void AnAISwordsmanCutsAPlayerStandingStillInFrontOfIt()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            string upperBody = game.Session.PathOf(enemy.GetCharacterModel().UpperAnimator.transform);
+            string fight = "";
+            for (int frame = 0; frame < 600 && !fight.Contains("sound SwordImpacts"); frame++)
+            {
+                if (enemy.GetCurrentAnimatorStateInfo().fullPathHash == Animator.StringToHash("Base Layer.ReadyStrike") && !enemy.IsSwingingSword())
+                {
+                    game.Run("anim " + upperBody + " OnSwordSwingStarted");
+                }
+                fight += game.Run(aFrameOfTouches(game, enemy.GetCharacterModel().SwordHitArea, player));
+            }
+
+            Assert.Contains("sound SwordImpacts", fight);
+            Assert.Contains(Object.FindObjectsOfType<Transform>(), effect => effect.name == "SwordHitVFX(Clone)");
+            Assert.Contains(Object.FindObjectsOfType<LineRenderer>(), trail => trail.positionCount > 0);
+        }
+    }
+
+    // A frame in which the engine reports the blade touching every voxel chunk of the robot; the cut finds which voxels its edge swept.
+    static string[] aFrameOfTouches(TestGame game, BladeCutArea blade, Character robot)
+    {
+        return robot.GetComponentsInChildren<Chunk>().Select(chunk => "trigger " + game.Session.PathOf(blade.transform) + " \"" + game.Session.PathOf(chunk.transform) + "\"")
+            .Concat(new[] { "frames 1" }).ToArray();
+    }
 }
