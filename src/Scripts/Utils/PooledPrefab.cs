@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Makes copies of a prefab and takes them back for reuse: a copy that is destroyed through its pool is only
-/// deactivated, and handed out again by the next InstantiateNewObject.
+/// Makes copies of a prefab (in the level's world, where its user may move them) and takes them back for reuse: a copy
+/// that is destroyed through its pool is only deactivated, and handed out again by the next InstantiateNewObject.
 /// </summary>
 [System.Serializable]
 public class PooledPrefab
@@ -19,6 +19,7 @@ public class PooledPrefab
         if (newObject == null)
         {
             newObject = Object.Instantiate(Prefab);
+            newObject.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, true);
             PooledPrefabReference reference = newObject.gameObject.AddComponent<PooledPrefabReference>();
             reference.OwnerPool = this;
             _objects.Add(newObject);
