@@ -31,6 +31,9 @@ namespace CloneDroneHost
         public ConstructionCube ConstructionCube;
         public Transform Arena1;
         public Transform Arena2;
+        public SawBlade SawBlade;
+        public Transform SawBladeArena;
+        public Transform SpikeArena;
 
         public static readonly Color32 PatternColor = new Color32(255, 140, 0, 255);
 
@@ -63,6 +66,11 @@ namespace CloneDroneHost
             Arena2 = buildArena("Arena2", true);
             Resources.Register("Prefabs/Levels/Arena1", Arena1);
             Resources.Register("Prefabs/Levels/Arena2", Arena2);
+            SawBlade = buildSawBlade();
+            SawBladeArena = buildSawBladeArena();
+            SpikeArena = buildSpikeArena();
+            Resources.Register("Prefabs/Levels/SawBladeArena", SawBladeArena);
+            Resources.Register("Prefabs/Levels/SpikeArena", SpikeArena);
         }
 
         // ---- small pieces ----
@@ -537,6 +545,78 @@ namespace CloneDroneHost
         static void spawnPoint(Transform arena, EnemyType type, Vector3 position)
         {
             Kit.Add<SpawnPoint>("SpawnPoint_" + type, arena, position).EnemyType = type;
+        }
+
+        // ---- hazards ----
+
+        // A saw blade standing on the floor, as tall as a robot: a disc spinning about its z axis, its cutting edge across it.
+        SawBlade buildSawBlade()
+        {
+            SawBlade sawBlade = Kit.Add<SawBlade>("SawBlade", Root);
+            kinematic(sawBlade.gameObject);
+            sawBlade.BladeRotator = Kit.Add<Rotator>("Disc", sawBlade.transform, new Vector3(0f, 1f, 0f));
+            sawBlade.BladeRotator.RotationSpeed = new Vector3(0f, 0f, 720f);
+            BladeCutArea cutArea = blade(sawBlade.BladeRotator.gameObject.AddComponent<BladeCutArea>(), new Vector3(0f, -1f, 0f), new Vector3(0f, 1f, 0f));
+            cutArea.StartEnabled = true; cutArea.IsEnvironmentBlade = true;
+            sawBlade.CutAreas = new[] { cutArea };
+            return sawBlade;
+        }
+
+        // Arena2's layout with two saw blades running along the sides and two shredders at the far edge.
+        Transform buildSawBladeArena()
+        {
+            Transform arena = buildArena("SawBladeArena", true);
+            sawBladeSpawner(arena, "SawBladeSpawner1", new Vector3(-10f, 0f, -6f), new Vector3(-10f, 0f, 8f), 0f);
+            sawBladeSpawner(arena, "SawBladeSpawner2", new Vector3(10f, 0f, -6f), new Vector3(10f, 0f, 8f), 0.5f);
+            shredderBlade(arena, "ShredderBlade1", new Vector3(-4f, 0f, 11.5f));
+            shredderBlade(arena, "ShredderBlade2", new Vector3(4f, 0f, 11.5f));
+            return arena;
+        }
+
+        // The blade is turned to run in the plane of its disc.
+        void sawBladeSpawner(Transform arena, string name, Vector3 start, Vector3 end, float offsetFraction)
+        {
+            SawBladeSpawner spawner = Kit.Add<SawBladeSpawner>(name, arena, start);
+            spawner.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
+            spawner.SawBladePrefab = SawBlade;
+            spawner.MoveToTransform = Kit.Point(name + "MoveTo", arena, end);
+            spawner.MoveTime = 4f; spawner.OffsetFraction = offsetFraction;
+        }
+
+        // A shredder along the arena's edge: an axle spinning two blades that stick out of it.
+        static void shredderBlade(Transform arena, string name, Vector3 position)
+        {
+            ShredderBlade shredder = Kit.Add<ShredderBlade>(name, arena, position);
+            shredder.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
+            Rotator axle = Kit.Add<Rotator>("Axle", shredder.transform);
+            axle.RotationSpeed = new Vector3(0f, 0f, 360f);
+            shredder.BladeCutAreas = new BladeCutArea[2];
+            for (int i = 0; i < 2; i++)
+            {
+                BladeCutArea cutArea = blade(Kit.Add<BladeCutArea>("Blade" + (i + 1), axle.transform, new Vector3(0f, 0f, i == 0 ? -1f : 1f)), new Vector3(0f, 0.1f, 0f), new Vector3(0f, 0.6f, 0f));
+                cutArea.IsEnvironmentBlade = true;
+                shredder.BladeCutAreas[i] = cutArea;
+            }
+        }
+
+        // Arena1's layout whose floor sends waves of spikes across two bands, through the spawn points at z -4 and 6.
+        // FloorSpikePlane rounds the rows it passes each frame: 46 rows a second at 60 frames is one row a frame.
+        Transform buildSpikeArena()
+        {
+            Transform arena = buildArena("SpikeArena", false);
+            FloorSpikePlane plane = arena.Find("Floor").gameObject.AddComponent<FloorSpikePlane>();
+            plane.SpikePosOffsetX = 0.5f; plane.SpikePosOffsetZ = 0.5f;
+            plane.TimeToTraverseArena = 1f; plane.TimeBetweenWaves = 5f; plane.ChanceForSpike = 0.25f;
+            plane.SpikeAreas = new[] { spikeArea(arena, "SpikeArea1", -4f), spikeArea(arena, "SpikeArea2", 6f) };
+            return arena;
+        }
+
+        static FloorSpikeArea spikeArea(Transform arena, string name, float z)
+        {
+            FloorSpikeArea area = Kit.Add<FloorSpikeArea>(name, arena, new Vector3(0f, 0f, z));
+            trigger(area.gameObject.AddComponent<BoxCollider>());
+            area.GetComponent<BoxCollider>().size = new Vector3(24f, 1f, 3f);
+            return area;
         }
     }
 }
