@@ -392,6 +392,10 @@ namespace CloneDroneHost
                 part("LegVolume", leg, left ? MechBodyPartType.LeftLeg : MechBodyPartType.RightLeg, 2, 9, 2, x, 0.45f, z, color);
                 (left ? legsL : legsR).Add(leg);
             }
+            foreach (MechBodyPart bodyPart in walker.GetComponentsInChildren<MechBodyPart>(true))
+            {
+                bodyPart.CanBeDamagedByEnvironment = false;   // spidertron armor is immune to saw blades
+            }
             ExplodeWhenCut explode = crystal.gameObject.AddComponent<ExplodeWhenCut>();
             explode.ExplosionVFXPrefab = explosionVFX; explode.ExplosionSpawnPoint = crystal.transform;
             explode.OwnerCharacter = walker; explode.ExplosionRadius = 0.5f;
