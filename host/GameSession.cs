@@ -189,6 +189,16 @@ namespace CloneDroneHost
                         + "/" + energy.GetMaxEnergy().ToString("0", CultureInfo.InvariantCulture)));
             }
             _output.WriteLine("enemies alive: " + CharacterTracker.Instance.GetEnemyCharacters().Count);
+            SawBlade[] sawBlades = Object.FindObjectsOfType<SawBlade>();
+            if (sawBlades.Length > 0)
+            {
+                _output.WriteLine("saw blades: " + string.Join(", ", sawBlades.Select(sawBlade => sawBlade.transform.position + (sawBlade.enabled ? "" : " stopped"))));
+            }
+            int floorSpikes = Object.FindObjectsOfType<FloorSpike>().Length;
+            if (floorSpikes > 0)
+            {
+                _output.WriteLine("floor spikes up: " + floorSpikes);
+            }
             if (mode != GameMode.None)
             {
                 _output.WriteLine("clones: " + CloneManager.Instance.GetNumClones());
