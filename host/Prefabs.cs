@@ -401,8 +401,8 @@ namespace CloneDroneHost
             explode.OwnerCharacter = walker; explode.ExplosionRadius = 0.5f;
             explode.KillingExplosionRadius = 1f; explode.BodyPartsToExplode = new[] { torso };
             explode.BodyPartsToHide = new MechBodyPart[0]; explode.OthersRequiredToKill = new ExplodeWhenCut[0];
-            walker.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 1.2f, 0f);
-            walker.GetComponent<BoxCollider>().size = new Vector3(1.2f, 1.2f, 1.2f);
+            walker.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.75f, 0f);
+            walker.GetComponent<BoxCollider>().size = new Vector3(1.2f, 1.5f, 1.2f);
             connectBodyParts(walker.transform);
             return explode;
         }
@@ -420,7 +420,7 @@ namespace CloneDroneHost
             walker.NumProjectiles = 3; walker.HeadRotationSpeed = 3f;
             walker.HeadRotationRestoreSpeed = 0.5f; walker.MaxLegTiltAdjustment = 20f;
             walker.LegAdjustmentPerBodyTilt = 1f; walker.TimeBetweenRotations = 2f;
-            walker.TimeToRotate = 0.5f; walker.WaitBetweenProjectiles = 0.15f; walker.VelocityOffset = 0.5f;
+            walker.TimeToRotate = 0.5f; walker.WaitBetweenProjectiles = 0.15f; walker.VelocityOffset = 0f;
             List<Transform> legsL = new List<Transform>(), legsR = new List<Transform>();
             walkerBody(walker, walker.Head, MortarExplodeVFX, new Color32(90, 95, 110, 255), legsL, legsR);
             walker.LegRotatorsL = legsL.ToArray(); walker.LegRotatorsR = legsR.ToArray();
@@ -528,7 +528,8 @@ namespace CloneDroneHost
             GameObject floor = Kit.Make("Floor", arena);
             floor.tag = Tags.Environment;
             BoxCollider floorBox = floor.AddComponent<BoxCollider>();
-            floorBox.center = new Vector3(0f, -0.5f, 0f); floorBox.size = new Vector3(24f, 1f, 24f);
+            // Wide enough to catch who is knocked out of the fight; it ends at the garbage shute in the east wall.
+            floorBox.center = new Vector3(-12.5f, -0.5f, 0f); floorBox.size = new Vector3(55f, 1f, 80f);
             for (int i = 0; i < 6; i++)
             {
                 float angle = (alternate ? 30f * i - 75f : 60f * i) * Mathf.Deg2Rad;

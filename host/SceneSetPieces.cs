@@ -82,15 +82,16 @@ namespace CloneDroneHost
             Transform upgradeRoom = Kit.Make("UpgradeRoom", sceneRoot, new Vector3(0f, -20f, -30f)).transform;
             Floor("Floor", upgradeRoom, Vector3.zero, new Vector3(16f, 1f, 20f));
             Transform startArea = Kit.Make("StartArea", sceneRoot, new Vector3(-30f, -20f, -30f)).transform;
-            Floor("Floor", startArea, Vector3.zero, new Vector3(16f, 1f, 20f));
+            Floor("Floor", startArea, new Vector3(-15f, 0f, 0f), new Vector3(40f, 1f, 20f));
         }
 
         static void BuildLift(Transform sceneRoot)
         {
             ArenaLiftManager manager = Kit.Add<ArenaLiftManager>("ArenaLiftManager", sceneRoot);
             Transform managerTransform = manager.transform;
-            manager.StartAreaPosition = Kit.Point("StartAreaPosition", managerTransform, new Vector3(-30f, -20f, -20f));
-            manager.UpgradeRoomPosition = Kit.Point("UpgradeRoomPosition", managerTransform, new Vector3(0f, -20f, -20f));
+            // The lift waits where the new human lands when the construction pushes it out, and under the upgrade room's spawn point.
+            manager.StartAreaPosition = Kit.Point("StartAreaPosition", managerTransform, new Vector3(-60f, -20f, -30f));
+            manager.UpgradeRoomPosition = Kit.Point("UpgradeRoomPosition", managerTransform, new Vector3(0f, -20f, -30f));
             manager.ArenaPosition = Kit.Point("ArenaPosition", managerTransform, new Vector3(0f, 0f, -12f));
 
             GameObject liftObject = Kit.Make("Lift", managerTransform, manager.UpgradeRoomPosition.localPosition);
@@ -103,7 +104,7 @@ namespace CloneDroneHost
             manager.Lift = lift;
 
             // Keeps the waiting clones of the upgrade room out of the lift.
-            ForceField("CloneForceField", managerTransform, new Vector3(0f, -18.5f, -22.5f), new Vector3(0f, 0f, -1f), true);
+            ForceField("CloneForceField", managerTransform, new Vector3(2.5f, -18.5f, -30f), new Vector3(1f, 0f, 0f), true);
         }
 
         static GarbageForceField ForceField(string name, Transform parent, Vector3 localPosition, Vector3 repulsion, bool onlyClones)
@@ -174,6 +175,7 @@ namespace CloneDroneHost
             shute.StaticDoor = Solid("StaticDoor", shuteRoot, new Vector3(0f, 2f, 0f), 1, 4, 6, SteelGrey).gameObject;
             shute.DoorMover = Mover("Door", shuteRoot, new Vector3(0f, 2f, 0f), new Vector3(0f, 6f, 0f));
             Solid("Panel", shute.DoorMover.transform, Vector3.zero, 1, 4, 6, SteelGrey);
+            Floor("Floor", shuteRoot, new Vector3(-1f, 0f, 0f), new Vector3(6f, 1f, 6f));
             shute.ConveyorBeltMover = Mover("ShuteConveyor", shuteRoot, new Vector3(3f, -1f, 0f), new Vector3(1f, 0f, 0f));
             Solid("Ramp", shute.ConveyorBeltMover.transform, Vector3.zero, 4, 1, 4, SteelGrey);
             manager.Shute = shute;
@@ -231,6 +233,7 @@ namespace CloneDroneHost
             belt.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
             belt.MoveArea = Kit.Add<ConveyorMoveArea>("MoveArea", belt.transform, new Vector3(0f, 0.5f, 0f));
             belt.MoveArea.MoveSpeed = 2f;
+            Floor("Floor", belt.transform, Vector3.zero, new Vector3(3f, 0.5f, 8f));
             Box(belt.MoveArea.gameObject, new Vector3(3f, 1f, 8f), true);
             ScrollMaterial scroll = Surface("Belt", belt.transform, Vector3.zero).gameObject.AddComponent<ScrollMaterial>();
             scroll.ScrollSpeed = new Vector2(0f, 0.5f);

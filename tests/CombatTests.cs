@@ -107,23 +107,21 @@ public class CombatTests
     }
 
     [Fact]
-    public void AMortarShellThatLandsExplodesIntoShrapnelAndKnocksDownWhoIsNear()
+    public void AMortarShellFliesLandsByThePlayerExplodesIntoShrapnelAndKnocksItDown()
     {
         using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story6", "Story1", "Story2", "Story3", "Story4", "Story5")))
         {
             game.RideIntoTheArena();
-            Assert.Contains("sound MortarFire", game.Run("wait 10"));
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
-            MortarProjectile shell = Object.FindObjectOfType<MortarProjectile>();
-            Object.FindObjectOfType<AIMortarWalkerController>().enabled = false;
-            shell.transform.position = player.transform.position + new Vector3(1f, 0f, 0f);
-
-            string landed = game.Run("collide " + game.Session.PathOf(shell.transform) + " Player", "wait 3");
-            Assert.Contains("sound MortarProjectileLand", landed);
-            Assert.Contains("sound MortarExplosion", landed);
+            string fight = "";
+            for (int second = 0; second < 20 && !player.HasFallenDown(); second++)
+            {
+                fight += game.Run("wait 1");
+            }
+            Assert.Contains("sound MortarProjectileLand", fight);
+            Assert.Contains("sound MortarExplosion", fight);
             Assert.True(player.HasFallenDown());
             Assert.NotEmpty(Object.FindObjectsOfType<BulletProjectile>());
-            Assert.False(shell.gameObject.activeSelf);
         }
     }
 

@@ -11,7 +11,7 @@ public class StoryTests
             string state = game.State();
             Assert.Contains("mode: Story", state);
             Assert.Contains("level: Story1", state);
-            Assert.Contains("player: position (-30.0, -20.0, -30.0), alive", state);
+            Assert.Contains("player: position (-60.5, -20.0, -30.0), alive", state);
             Assert.Contains("enemies alive: 1", state);
             string shown = game.Run("show");
             Assert.Matches("HumanFactsUI/NameLabel: \\w+ \\w+", shown);

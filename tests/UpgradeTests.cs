@@ -38,6 +38,18 @@ public class UpgradeTests
     }
 
     [Fact]
+    public void ThePlayerReleasedAfterAnUpgradeLandsOnTheUpgradeRoomFloor()
+    {
+        using (TestGame game = new TestGame())
+        {
+            openUpgradeMenu(game);
+            game.Run("click " + iconPath(UpgradeType.KickUnlock) + " OnButtonClicked", "click GameUIRoot/UpgradeUI OnConfirmButtonClicked", "wait 1");
+            game.Run("anim UpgradeStation/Robot ReleasePlayerAfterUpgrade", "wait 3");
+            Assert.Matches("player: position \\([-0-9.]+, -20\\.0, [-0-9.]+\\), alive", game.State());
+        }
+    }
+
+    [Fact]
     public void ABoughtCloneWaitsInTheUpgradeRoomAndTakesOverWhenThePlayerDies()
     {
         using (TestGame game = new TestGame())

@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering, physics and animation components (Camera, Light, Renderer, Material,
-// ParticleSystem, LineRenderer, Rigidbody, Collider, Collision, Physics, Animator …). Not Unity: they only keep
-// their values; nothing is drawn, simulated or animated.
+// ParticleSystem, LineRenderer, Rigidbody, Collider, Collision, Physics, Animator …). Not Unity: they keep their
+// values; nothing is drawn or animated, and physics is gravity only (Physics.Simulate, run in the fixed step).
 using System;
 using System.Collections.Generic;
 
@@ -118,7 +118,7 @@ namespace UnityEngine
         public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
     }
 
-    // ---- Physics (not simulated) ----
+    // ---- Physics (gravity only) ----
     [Flags]
     public enum RigidbodyConstraints
     {
@@ -130,10 +130,68 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        // Not Unity: how far a body's bottom may lie below a top and still stand on it.
+        const float RestTolerance = 0.01f;
+
+        struct Solid { public Collider Collider; public Bounds Box; public Rigidbody Body; }
+
+        // Not Unity: the engine's fixed step, gravity only. A body that is not kinematic moves by its velocity, gaining
+        // gravity with useGravity, and comes to rest when the bottom of its non-trigger colliders reaches the top of a
+        // non-trigger collider of another object below it: it stays on that top and its velocity stops. Coming to rest
+        // after a fall sends OnCollisionEnter to both objects, once. No pushing, rotation or friction.
+        internal static void Simulate(float deltaTime)
+        {
+            if (deltaTime <= 0f) return;
+            var solids = new List<Solid>();
+            foreach (Collider collider in EngineLoop.s_Colliders)
+                if (!collider.m_Destroyed && !collider.isTrigger && collider.enabled && collider.gameObject.activeInHierarchy)
+                    solids.Add(new Solid { Collider = collider, Box = collider.bounds, Body = collider.attachedRigidbody });
+            foreach (Rigidbody body in EngineLoop.s_Rigidbodies.ToArray())
+            {
+                if (body.m_Destroyed || body.isKinematic || !body.gameObject.activeInHierarchy) continue;
+                if (body.useGravity) body.velocity += gravity * deltaTime;
+                Vector3 move = body.velocity * deltaTime;
+                if (move.x == 0f && move.y == 0f && move.z == 0f) continue;
+                Collider lowest = null;
+                Bounds box = default(Bounds);
+                foreach (Solid own in solids)
+                {
+                    if (own.Body != body) continue;
+                    if (lowest == null) box = own.Box; else box.SetMinMax(Vector3.Min(box.min, own.Box.min), Vector3.Max(box.max, own.Box.max));
+                    if (lowest == null || own.Box.min.y <= box.min.y) lowest = own.Collider;
+                }
+                // The highest top of another object's collider that the bottom reaches in this move.
+                Solid support = default(Solid);
+                Vector3 min = box.min + move, max = box.max + move;
+                if (lowest != null && move.y < 0f)
+                    foreach (Solid solid in solids)
+                        if (solid.Body != body && solid.Box.max.y <= box.min.y + RestTolerance && solid.Box.max.y >= min.y
+                            && solid.Box.max.x > min.x && solid.Box.min.x < max.x && solid.Box.max.z > min.z && solid.Box.min.z < max.z
+                            && (support.Collider == null || solid.Box.max.y > support.Box.max.y))
+                            support = solid;
+                if (support.Collider == null)
+                {
+                    body.position += move;
+                    body.m_Resting = false;
+                    continue;
+                }
+                body.position += new Vector3(move.x, support.Box.max.y - box.min.y, move.z);
+                Vector3 impact = body.velocity;
+                body.velocity = Vector3.zero;
+                if (body.m_Resting) continue;
+                body.m_Resting = true;
+                GameObject other = support.Body != null ? support.Body.gameObject : support.Collider.gameObject;
+                Collider hit = support.Collider;
+                EngineLoop.Deliver(() => body.gameObject.SendMessage("OnCollisionEnter", new Collision(hit, impact), SendMessageOptions.DontRequireReceiver));
+                EngineLoop.Deliver(() => other.SendMessage("OnCollisionEnter", new Collision(lowest, -impact), SendMessageOptions.DontRequireReceiver));
+            }
+        }
     }
 
     public sealed class Rigidbody : Component
     {
+        internal bool m_Resting;
         public Vector3 velocity { get; set; }
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
@@ -152,13 +210,16 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        // The world axis-aligned box around a local box, as Unity's bounds.
+        // The world axis-aligned box around a local box, as Unity's bounds (the world pose is affine: the box's half
+        // axes in the world give its extents).
         protected Bounds WorldBox(Vector3 center, Vector3 size)
         {
-            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
-            for (int i = 0; i < 8; i++)
-                b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
-            return b;
+            Vector3 c = transform.TransformPoint(center);
+            Vector3 x = transform.TransformPoint(center + new Vector3(size.x * 0.5f, 0f, 0f)) - c;
+            Vector3 y = transform.TransformPoint(center + new Vector3(0f, size.y * 0.5f, 0f)) - c;
+            Vector3 z = transform.TransformPoint(center + new Vector3(0f, 0f, size.z * 0.5f)) - c;
+            Vector3 extents = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+            return new Bounds(c, extents * 2f);
         }
     }
 

@@ -18,6 +18,8 @@ namespace UnityEngine
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> s_Invokes = new List<Invocation>();
         internal static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
+        internal static readonly List<Rigidbody> s_Rigidbodies = new List<Rigidbody>();
+        internal static readonly List<Collider> s_Colliders = new List<Collider>();
 
         public static float FrameStep = 1f / 60f;
 
@@ -35,6 +37,7 @@ namespace UnityEngine
 
             Time.fixedDeltaTime = Time.deltaTime;
             Send("FixedUpdate");
+            Physics.Simulate(Time.fixedDeltaTime);
             Send("Update");
             ResumeCoroutines();
             RunInvokes();
@@ -44,6 +47,8 @@ namespace UnityEngine
             ProcessDestroyQueue();
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
             s_Objects.RemoveAll(o => o.m_Destroyed);
+            s_Rigidbodies.RemoveAll(r => r.m_Destroyed);
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
             s_Coroutines.RemoveAll(c => c.m_Done);
             s_Invokes.RemoveAll(i => i.Cancelled);
             Input.EndFrame();
@@ -157,6 +162,7 @@ namespace UnityEngine
             }
             foreach (var co in s_Coroutines) co.m_Done = true;
             s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DestroyQueue.Clear();
+            s_Rigidbodies.Clear(); s_Colliders.Clear();
             Time.ResetTime();
             Input.Clear();
             Resources.Clear();
@@ -172,6 +178,8 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.transform.m_Parent is null && !go.m_DontDestroy) DestroyGameObject(go);
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
             s_Objects.RemoveAll(o => o.m_Destroyed);
+            s_Rigidbodies.RemoveAll(r => r.m_Destroyed);
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
             s_Coroutines.RemoveAll(c => c.m_Done);
             s_Invokes.RemoveAll(i => i.Cancelled || i.Target.m_Destroyed);
         }

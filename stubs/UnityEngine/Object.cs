@@ -176,6 +176,8 @@ namespace UnityEngine
             c.m_GameObject = this;
             m_Components.Add(c);
             if (c is MonoBehaviour mb) EngineLoop.s_Behaviours.Add(mb);
+            if (c is Rigidbody body) EngineLoop.s_Rigidbodies.Add(body);
+            if (c is Collider collider) EngineLoop.s_Colliders.Add(collider);
             return c;
         }
 

@@ -26,6 +26,11 @@ public class ArenaLift : MonoBehaviour
 
     public void OnArrived()
     {
+        // The lift's last step comes before this frame's LateUpdate: the rider takes it too.
+        if (_rider != null)
+        {
+            _rider.position += transform.position - _lastPosition;
+        }
         _rider = null;
     }
 
