@@ -265,7 +265,7 @@ namespace CloneDroneHost
             part("RightArmVolume", rightArm, MechBodyPartType.RightArm, 2, 6, 2, 0.5f, 1.4f, 0f, color, (x, y, z) => y == 5);
 
             model.SwordTransform = at("Sword", rightArm, 0.5f, 1.15f, 0.15f);
-            model.SwordTransform.gameObject.AddComponent<WeaponModel>().WeaponType = WeaponType.Sword;
+            weapon(model.SwordTransform, WeaponType.Sword, 1, 1, 14, new Vector3(0f, 0.05f, 0.9f));
             model.SwordHitArea = blade(Kit.Add<SwordHitArea>("SwordHitArea", model.SwordTransform), new Vector3(0f, 0.05f, 0.2f), new Vector3(0f, 0.05f, 1.6f));
             SwordBlockArea block = Kit.Add<SwordBlockArea>("SwordBlockArea", model.SwordTransform);
             block.SwordHitArea = model.SwordHitArea;
@@ -274,7 +274,7 @@ namespace CloneDroneHost
             blockBox.size = new Vector3(0.3f, 0.3f, 1.5f);
 
             model.BowTransform = at("Bow", leftArm, -0.55f, 1.15f, 0.15f);
-            model.BowTransform.gameObject.AddComponent<WeaponModel>().WeaponType = WeaponType.Bow;
+            weapon(model.BowTransform, WeaponType.Bow, 1, 12, 1, new Vector3(0f, 0f, 0.2f));
             model.BowTransform.gameObject.SetActive(false);
             model.ArrowHolder = at("ArrowHolder", model.BowTransform, 0f, 1.3f, 0.4f);
             model.ArrowHolder.gameObject.SetActive(false);
@@ -298,6 +298,16 @@ namespace CloneDroneHost
 
             connectBodyParts(t);
             return model;
+        }
+
+        // A weapon and what is seen of it: a block of voxels (chunk colliders are triggers, as a living robot's are; a held
+        // sword meets others through its hit and block areas, a dropped one through the box of its DroppedWeapon).
+        static void weapon(Transform holder, WeaponType type, int sx, int sy, int sz, Vector3 modelPosition)
+        {
+            WeaponModel weapon = holder.gameObject.AddComponent<WeaponModel>();
+            weapon.WeaponType = type;
+            weapon.Model = Volume.CreateBlock("Model", sx, sy, sz, 0.1f, new Color32(200, 200, 210, 255), holder, CollisionMode.MeshColliderConvex, true).transform;
+            weapon.Model.localPosition = modelPosition;
         }
 
         FirstPersonMover mover(string name, CharacterModel model, bool isPlayer, float maxSpeed, float attackSpeed)

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class StoryTests
@@ -72,6 +73,24 @@ public class StoryTests
             game.Run("wait 10");
             Assert.Equal(GarbageState.InGarbageShute, enemy.GetComponent<GarbageTarget>().State);
             Assert.Contains("enemies alive: 0", game.State());
+        }
+    }
+
+    [Fact]
+    public void ADeadSwordsmansSwordAndNoBowIsCarriedByAGarbageRobotAndSorted()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            game.KillEnemies();
+            GarbageTarget sword = UnityEngine.Object.FindObjectsOfType<GarbageTarget>().Single(target => target.name == "DroppedWeapon");
+            Assert.Equal(WeaponType.Sword, sword.SortingWeaponType);
+            Assert.Contains("sound SwordHitGround", game.Run("wait 2"));
+
+            game.Run("wait 15");
+            Assert.Equal(GarbageState.InGarbageShute, sword.State);
+            game.Run("trigger GarbageManager/GarbageRoom/GarbageSorterTrigger " + game.Session.PathOf(sword.transform), "wait 5");
+            Assert.Equal(GarbageState.Sorted, sword.State);
         }
     }
 }
