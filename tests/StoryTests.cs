@@ -87,7 +87,7 @@ public class StoryTests
             Assert.Equal(WeaponType.Sword, sword.SortingWeaponType);
             Assert.Contains("sound SwordHitGround", game.Run("wait 2"));
 
-            game.Run("wait 15");
+            Assert.Contains("sound GarbageHelicopterLoop", game.Run("wait 15"));
             Assert.Equal(GarbageState.InGarbageShute, sword.State);
             game.Run("trigger GarbageManager/GarbageRoom/GarbageSorterTrigger " + game.Session.PathOf(sword.transform), "wait 5");
             Assert.Equal(GarbageState.Sorted, sword.State);

@@ -26,6 +26,7 @@ public class GarbageRobot : Character
 
 		_attachedGarbagePieces = new List<GarbageTarget>();
 		GarbageAttachPoint.gameObject.SetActive(false);
+		_helicopterAudio = Singleton<AudioManager>.Instance.PlayClipAtTransform(Singleton<AudioLibrary>.Instance.GarbageHelicopterLoop, transform, 0f, true);
 
 	}
 
