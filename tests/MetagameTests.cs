@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class MetagameTests
@@ -35,6 +36,32 @@ public class MetagameTests
             string escaped = game.Run("anim CutSceneManager/CityEscapeArea/GarbageEscapeCutscene ShowGhostWinScene", "wait 20", "show");
             Assert.Contains("GameUIRoot/GhostWinUI/ContinuePanel/Title: The humans escaped!", escaped);
             Assert.Contains("\"NumHumansEscaped\": 1", File.ReadAllText(Path.Combine(game.DataFolder, "MetagameData.json")));
+        }
+    }
+
+    [Fact]
+    public void TheGhostsFaceGoesToTheForcefieldAndBackBeforeTheLookAtIsCleared()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story5", "Story1", "Story2", "Story3", "Story4")))
+        {
+            game.RideIntoTheArena();
+            game.KillEnemies();
+            GhostLowerForcefieldCutscene ghost = Object.FindObjectOfType<GhostLowerForcefieldCutscene>();
+            Transform face = ghost.GhostFaceMover.transform;
+            Vector3 forcefield = GarbageManager.Instance.GarbageForceField.transform.position;
+            float startDistance = (face.position - forcefield).magnitude;
+            game.Run("wait 10");
+            Assert.True((face.position - forcefield).magnitude < startDistance - 5f);
+
+            // The ghost's speech ending clears the look-at and destroys the ghost.
+            Vector3 lastPosition = face.position;
+            while (ghost != null)
+            {
+                lastPosition = face.position;
+                game.Run("wait 0.5");
+            }
+            Assert.True(lastPosition == Vector3.zero);
+            Assert.Contains("time scale: 1", game.State());
         }
     }
 }
