@@ -10,6 +10,10 @@ public class HazardTests
     {
         TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story6", "Story1", "Story2", "Story3", "Story4", "Story5"));
         game.RideIntoTheArena();
+        foreach (AIController enemy in Object.FindObjectsOfType<AIController>())
+        {
+            enemy.enabled = false; // no mortar fire that knocks the robots out of the arena
+        }
         game.Run("wait 8");
         return game;
     }
@@ -24,7 +28,6 @@ public class HazardTests
     static string meet(TestGame game, Character character, MechBodyPart part)
     {
         SawBlade sawBlade = Object.FindObjectOfType<SawBlade>();
-        character.GetComponent<AIController>().enabled = false;
         string cutArea = game.Session.PathOf(sawBlade.CutAreas[0].transform);
         string chunk = "\"" + game.Session.PathOf(part.GetComponentInChildren<Chunk>().transform) + "\"";
         string output = "";
