@@ -203,14 +203,18 @@ public class CombatTests
             game.StartStoryRound();
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
             FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
-            string upperBody = game.Session.PathOf(enemy.GetCharacterModel().UpperAnimator.transform);
-            string fight = "";
-            for (int frame = 0; frame < 600 && !fight.Contains("sound SwordImpacts"); frame++)
+            for (int frame = 0; frame < 600 && enemy.GetCurrentAnimatorStateInfo().fullPathHash != Animator.StringToHash("Base Layer.ReadyStrike"); frame++)
             {
-                if (enemy.GetCurrentAnimatorStateInfo().fullPathHash == Animator.StringToHash("Base Layer.ReadyStrike") && !enemy.IsSwingingSword())
-                {
-                    game.Run("anim " + upperBody + " OnSwordSwingStarted");
-                }
+                game.Run("frames 1");
+            }
+
+            // Its swing begins as it comes within attack range of the player, straight in front of it.
+            enemy.transform.position = player.transform.position + player.transform.forward * 3.9f;
+            enemy.transform.eulerAngles = player.transform.eulerAngles + new Vector3(0f, 180f, 0f);
+            game.Run("frames 1", "anim " + game.Session.PathOf(enemy.GetCharacterModel().UpperAnimator.transform) + " OnSwordSwingStarted");
+            string fight = "";
+            for (int frame = 0; frame < 60 && !fight.Contains("sound SwordImpacts"); frame++)
+            {
                 fight += game.Run(aFrameOfTouches(game, enemy.GetCharacterModel().SwordHitArea, player));
             }
 
