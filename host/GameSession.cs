@@ -149,13 +149,16 @@ namespace CloneDroneHost
 
         public void Show()
         {
-            Transform uiRoot = GameUIRoot.Instance.transform;
             List<string> panels = new List<string>();
-            foreach (Transform panel in uiRoot)
+            // The Splash scene has no GameUIRoot: the last Gameplay scene's is destroyed.
+            if (GameUIRoot.Instance != null)
             {
-                if (panel.gameObject.activeSelf)
+                foreach (Transform panel in GameUIRoot.Instance.transform)
                 {
-                    panels.Add(PathOf(panel));
+                    if (panel.gameObject.activeSelf)
+                    {
+                        panels.Add(PathOf(panel));
+                    }
                 }
             }
             _output.WriteLine("panels: " + string.Join(", ", panels));
