@@ -615,7 +615,7 @@ namespace CloneDroneHost
         }
 
         // Arena1's layout whose floor sends waves of spikes across two bands, through the spawn points at z -4 and 6.
-        // FloorSpikePlane rounds the rows it passes each frame: 46 rows a second at 60 frames is one row a frame.
+        // FloorSpikePlane rounds the rows it passes each frame: the 55 m floor's 108 rows a second at 60 frames are two a frame.
         Transform buildSpikeArena()
         {
             Transform arena = buildArena("SpikeArena", false);
