@@ -202,6 +202,13 @@ namespace CloneDroneHost
             {
                 _output.WriteLine("floor spikes up: " + floorSpikes);
             }
+            // A living robot is a GarbageTarget too, to be garbage when it dies.
+            GarbageTarget[] garbage = Object.FindObjectsOfType<GarbageTarget>()
+                .Where(target => target.GetComponent<Character>() == null || !target.GetComponent<Character>().IsAlive()).ToArray();
+            if (garbage.Length > 0)
+            {
+                _output.WriteLine("garbage: " + string.Join(", ", garbage.Select(target => PathOf(target.transform) + " " + target.State)));
+            }
             if (mode != GameMode.None)
             {
                 _output.WriteLine("clones: " + CloneManager.Instance.GetNumClones());
