@@ -538,8 +538,15 @@ namespace CloneDroneHost
             GameObject floor = Kit.Make("Floor", arena);
             floor.tag = Tags.Environment;
             BoxCollider floorBox = floor.AddComponent<BoxCollider>();
-            // Wide enough to catch who is knocked out of the fight; it ends at the garbage shute in the east wall.
-            floorBox.center = new Vector3(-12.5f, -0.5f, 0f); floorBox.size = new Vector3(55f, 1f, 80f);
+            // Wide enough to catch who is knocked out of the fight; it ends at the garbage shute in the east wall. Deep
+            // enough that who is knocked down into it (a mortar shell bursting above it) is lifted back onto it.
+            floorBox.center = new Vector3(-12.5f, -2f, 0f); floorBox.size = new Vector3(55f, 4f, 80f);
+            // Past the east wall it goes on north and south of the garbage room (which lies below the shute).
+            GameObject eastFloor = Kit.Make("EastFloor", arena);
+            eastFloor.tag = Tags.Environment;
+            BoxCollider eastSouth = eastFloor.AddComponent<BoxCollider>(), eastNorth = eastFloor.AddComponent<BoxCollider>();
+            eastSouth.center = new Vector3(27.5f, -0.5f, -23f); eastSouth.size = new Vector3(25f, 1f, 34f);
+            eastNorth.center = new Vector3(27.5f, -0.5f, 23f); eastNorth.size = new Vector3(25f, 1f, 34f);
             for (int i = 0; i < 6; i++)
             {
                 float angle = (alternate ? 30f * i - 75f : 60f * i) * Mathf.Deg2Rad;

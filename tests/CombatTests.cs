@@ -19,6 +19,7 @@ public class CombatTests
             SwordHitArea blade = player.GetCharacterModel().SwordHitArea;
             Vector3 bladeMiddle = (blade.EdgePoint1.position + blade.EdgePoint2.position) * 0.5f;
             enemy.transform.position += bladeMiddle + player.transform.forward * 0.4f - head.transform.position;
+            enemy.GetComponent<Rigidbody>().isKinematic = true; // held there, its feet in the floor
             int activeVoxels = head.GetComponent<Volume>().GetCurrentFrame().Voxels.Count(voxel => voxel.Active);
 
             string bladePath = game.Session.PathOf(blade.transform);

@@ -161,12 +161,13 @@ namespace UnityEngine
                     if (lowest == null) box = own.Box; else box.SetMinMax(Vector3.Min(box.min, own.Box.min), Vector3.Max(box.max, own.Box.max));
                     if (lowest == null || own.Box.min.y <= box.min.y) lowest = own.Collider;
                 }
-                // The highest top of another object's collider that the bottom reaches in this move.
+                // The highest top of another object's collider that the bottom reaches in this move (a bottom moved into
+                // the upper half of a collider without a body, as a floor, is pushed out through its top, as Unity does).
                 Solid support = default(Solid);
                 Vector3 min = box.min + move, max = box.max + move;
                 if (lowest != null && move.y < 0f)
                     foreach (Solid solid in solids)
-                        if (solid.Body != body && solid.Box.max.y <= box.min.y + RestTolerance && solid.Box.max.y >= min.y
+                        if (solid.Body != body && solid.Box.max.y <= box.min.y + (solid.Body == null ? solid.Box.size.y * 0.5f : RestTolerance) && solid.Box.max.y >= min.y
                             && solid.Box.max.x > min.x && solid.Box.min.x < max.x && solid.Box.max.z > min.z && solid.Box.min.z < max.z
                             && (support.Collider == null || solid.Box.max.y > support.Box.max.y))
                             support = solid;

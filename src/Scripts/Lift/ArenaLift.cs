@@ -20,6 +20,8 @@ public class ArenaLift : MonoBehaviour
             return;
         }
         _rider = player.transform;
+        // It carries its rider, through the floors it passes, out of the engine's gravity.
+        _rider.GetComponent<Rigidbody>().isKinematic = true;
         _lastPosition = transform.position;
         Singleton<ArenaLiftManager>.Instance.OnPlayerEnteredLift();
     }
@@ -30,6 +32,7 @@ public class ArenaLift : MonoBehaviour
         if (_rider != null)
         {
             _rider.position += transform.position - _lastPosition;
+            _rider.GetComponent<Rigidbody>().isKinematic = false;
         }
         _rider = null;
     }
