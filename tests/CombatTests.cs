@@ -153,11 +153,14 @@ public class CombatTests
             game.StartStoryRound();
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
             FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            enemy.GetComponent<AIController>().enabled = false;
             enemy.transform.position = player.transform.position + player.transform.forward * 2f;
             string upperBody = game.Session.PathOf(enemy.GetCharacterModel().UpperAnimator.transform);
             game.Run("anim " + upperBody + " OnSwordSwingStarted", "trigger " + game.Session.PathOf(enemy.GetComponentInChildren<SwordBlockArea>().transform)
                 + " " + game.Session.PathOf(player.GetComponentInChildren<SwordBlockArea>().transform));
 
+            // Its attack key held, as its AI would press it (the AI's jump kick now and then sent the player 20 m away).
+            enemy.SetAttackKeyDown(true);
             Assert.DoesNotContain("sound BeginSwordSwings", game.Run("wait 5"));
             Assert.Contains("sound BeginSwordSwings", game.Run("play " + upperBody + " \"Base Layer.Idle.Idle_Sword\"", "wait 5"));
         }
