@@ -113,6 +113,8 @@ public class CombatTests
         using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story6", "Story1", "Story2", "Story3", "Story4", "Story5")))
         {
             game.RideIntoTheArena();
+            Object.FindObjectOfType<AISwordsmanController>().enabled = false; // its jump kicks would knock the player down first
+            Object.FindObjectOfType<AIMortarWalkerController>().RandomAimError = Vector3.zero; // its shells land by the player, not beside it
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
             string fight = "";
             for (int second = 0; second < 20 && !player.HasFallenDown(); second++)
