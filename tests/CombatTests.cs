@@ -176,6 +176,10 @@ public class CombatTests
             game.RideIntoTheArena();
             FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
             Character bowman = CharacterTracker.Instance.GetEnemyCharacters().First(enemy => enemy.GetComponent<AIBowmanController>() != null);
+            foreach (Character swordsman in CharacterTracker.Instance.GetEnemyCharacters().Where(enemy => enemy != bowman))
+            {
+                swordsman.GetComponent<AIController>().enabled = false;
+            }
             ArrowProjectile arrow = null;
             for (int frame = 0; frame < 600 && arrow == null; frame++)
             {
