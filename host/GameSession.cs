@@ -108,7 +108,7 @@ namespace CloneDroneHost
                 case "click": click(Find(arg1), arg2, words.Length > 3 ? words[3] : null); break;
                 case "set": setValue(Find(arg1), arg2); break;
                 case "anim": GameObject animated = Find(arg1); deliver(() => animated.SendMessage(arg2, SendMessageOptions.DontRequireReceiver)); break;
-                case "play": Animator animator = Find(arg1).GetComponent<Animator>(); deliver(() => animator.Play(arg2)); break;
+                case "play": Animator animator = Find(arg1).GetComponent<Animator>() ?? throw new ArgumentException(arg1 + " has no animator"); deliver(() => animator.Play(arg2)); break;
                 case "trigger": sendBothWays(arg1, arg2, "OnTriggerEnter", (a, b) => collider(b)); break;
                 case "untrigger": sendBothWays(arg1, arg2, "OnTriggerExit", (a, b) => collider(b)); break;
                 case "collide": sendBothWays(arg1, arg2, "OnCollisionEnter", (a, b) => new Collision(collider(b))); break;
