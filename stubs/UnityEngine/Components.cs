@@ -1,6 +1,7 @@
 // Stand-in for Unity's rendering, physics and animation components (Camera, Light, Renderer, Material,
 // ParticleSystem, LineRenderer, Rigidbody, Collider, Collision, Physics, Animator …). Not Unity: they keep their
-// values; nothing is drawn or animated, and physics is gravity only (Physics.Simulate, run in the fixed step).
+// values; nothing is drawn or animated, and physics is gravity, floors and walls only (Physics.Simulate, run in the
+// fixed step).
 using System;
 using System.Collections.Generic;
 
@@ -118,7 +119,7 @@ namespace UnityEngine
         public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
     }
 
-    // ---- Physics (gravity only) ----
+    // ---- Physics (gravity, floors and walls) ----
     [Flags]
     public enum RigidbodyConstraints
     {
@@ -136,10 +137,12 @@ namespace UnityEngine
 
         struct Solid { public Collider Collider; public Bounds Box; public Rigidbody Body; }
 
-        // Not Unity: the engine's fixed step, gravity only. A body that is not kinematic moves by its velocity, gaining
+        // Not Unity: the engine's fixed step. A body that is not kinematic moves by its velocity, gaining
         // gravity with useGravity, and comes to rest when the bottom of its non-trigger colliders reaches the top of a
-        // non-trigger collider of another object below it: it stays on that top and its velocity stops. Coming to rest
-        // after a fall sends OnCollisionEnter to both objects, once. No pushing, rotation or friction.
+        // non-trigger collider of another object below it, not a capsule's round top: it stays on that top and its
+        // velocity stops. Coming to rest after a fall sends OnCollisionEnter to both objects, once. Its move stops at
+        // the side of scenery (a non-trigger collider of no body) standing above its bottom. A trigger that moves with a
+        // body gets OnTriggerStay each step while it overlaps scenery. No pushing, rotation or friction.
         internal static void Simulate(float deltaTime)
         {
             if (deltaTime <= 0f) return;
@@ -167,17 +170,18 @@ namespace UnityEngine
                 Vector3 min = box.min + move, max = box.max + move;
                 if (lowest != null && move.y < 0f)
                     foreach (Solid solid in solids)
-                        if (solid.Body != body && solid.Box.max.y <= box.min.y + (solid.Body == null ? solid.Box.size.y * 0.5f : RestTolerance) && solid.Box.max.y >= min.y
+                        if (solid.Body != body && !(solid.Collider is CapsuleCollider) && solid.Box.max.y <= box.min.y + (solid.Body == null ? solid.Box.size.y * 0.5f : RestTolerance) && solid.Box.max.y >= min.y
                             && solid.Box.max.x > min.x && solid.Box.min.x < max.x && solid.Box.max.z > min.z && solid.Box.min.z < max.z
                             && (support.Collider == null || solid.Box.max.y > support.Box.max.y))
                             support = solid;
+                if (support.Collider != null) move.y = support.Box.max.y - box.min.y;
+                if (lowest != null) move += OutOfWalls(body, new Bounds(box.center + move, box.size), solids);
+                body.position += move;
                 if (support.Collider == null)
                 {
-                    body.position += move;
                     body.m_Resting = false;
                     continue;
                 }
-                body.position += new Vector3(move.x, support.Box.max.y - box.min.y, move.z);
                 Vector3 impact = body.velocity;
                 body.velocity = Vector3.zero;
                 if (body.m_Resting) continue;
@@ -187,6 +191,39 @@ namespace UnityEngine
                 EngineLoop.Deliver(() => body.gameObject.SendMessage("OnCollisionEnter", new Collision(hit, impact), SendMessageOptions.DontRequireReceiver));
                 EngineLoop.Deliver(() => other.SendMessage("OnCollisionEnter", new Collision(lowest, -impact), SendMessageOptions.DontRequireReceiver));
             }
+            // (Only objects with an OnTriggerStay receive it: the others are passed over before their bounds are taken.)
+            foreach (Collider trigger in EngineLoop.s_Colliders.ToArray())
+            {
+                if (!trigger.isTrigger || trigger.m_Destroyed || !trigger.enabled || !trigger.gameObject.m_Components.Exists(c => c is MonoBehaviour && Messages.Find(c.GetType(), "OnTriggerStay", true) != null)
+                    || !trigger.gameObject.activeInHierarchy || trigger.attachedRigidbody == null) continue;
+                Bounds area = trigger.bounds;
+                foreach (Solid scenery in solids)
+                    if (scenery.Body == null && !trigger.m_Destroyed && area.Intersects(scenery.Box))
+                        EngineLoop.Deliver(() => trigger.gameObject.SendMessage("OnTriggerStay", scenery.Collider, SendMessageOptions.DontRequireReceiver));
+            }
+        }
+
+        // How far a body's box (where its move takes it) is pushed back out of the nearest side of each piece of scenery
+        // it reaches into with its bottom in that piece's lower half (a bottom in the upper half is lifted onto the top).
+        // Its velocity into that side stops.
+        static Vector3 OutOfWalls(Rigidbody body, Bounds box, List<Solid> solids)
+        {
+            Vector3 push = Vector3.zero;
+            foreach (Solid wall in solids)
+            {
+                Vector3 min = box.min + push, max = box.max + push;
+                if (wall.Body != null || min.y >= wall.Box.center.y || wall.Box.min.y >= max.y) continue;
+                float west = max.x - wall.Box.min.x, east = wall.Box.max.x - min.x, south = max.z - wall.Box.min.z, north = wall.Box.max.z - min.z;
+                float least = Mathf.Min(Mathf.Min(west, east), Mathf.Min(south, north));
+                if (least <= 0f) continue;
+                Vector3 velocity = body.velocity;
+                if (least == west) { push.x -= west; velocity.x = Mathf.Min(velocity.x, 0f); }
+                else if (least == east) { push.x += east; velocity.x = Mathf.Max(velocity.x, 0f); }
+                else if (least == south) { push.z -= south; velocity.z = Mathf.Min(velocity.z, 0f); }
+                else { push.z += north; velocity.z = Mathf.Max(velocity.z, 0f); }
+                body.velocity = velocity;
+            }
+            return push;
         }
     }
 
