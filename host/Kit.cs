@@ -98,6 +98,24 @@ namespace CloneDroneHost
             return range;
         }
 
+        // Plain walls (no art) 10 m thick round a floor whose top is centred at `top` (size x by z), from 2 m below the
+        // top to `height` above it; on the east side `eastGap` metres at the middle are left open.
+        public static void Walls(Transform parent, Vector3 top, float x, float z, float height, float eastGap = 0f)
+        {
+            float y = top.y + (height - 2f) * 0.5f, h = height + 2f, eastLength = (z + 20f - eastGap) * 0.5f;
+            wall(parent, new Vector3(top.x - x * 0.5f - 5f, y, top.z), new Vector3(10f, h, z + 20f));
+            wall(parent, new Vector3(top.x, y, top.z - z * 0.5f - 5f), new Vector3(x, h, 10f));
+            wall(parent, new Vector3(top.x, y, top.z + z * 0.5f + 5f), new Vector3(x, h, 10f));
+            wall(parent, new Vector3(top.x + x * 0.5f + 5f, y, top.z - (eastGap + eastLength) * 0.5f), new Vector3(10f, h, eastLength));
+            wall(parent, new Vector3(top.x + x * 0.5f + 5f, y, top.z + (eastGap + eastLength) * 0.5f), new Vector3(10f, h, eastLength));
+        }
+
+        static void wall(Transform parent, Vector3 center, Vector3 size)
+        {
+            BoxCollider box = Add<BoxCollider>("Wall", parent, center);
+            box.size = size;
+        }
+
         public static Volume Block(string name, Transform parent, int x, int y, int z, Color32 color, float voxelSize = 0.1f)
         {
             Volume volume = Volume.CreateBlock(name, x, y, z, voxelSize, color, parent);

@@ -75,7 +75,7 @@ namespace CloneDroneHost
 
         // ---- small pieces ----
 
-        static Collider trigger(Collider collider)
+        static T trigger<T>(T collider) where T : Collider
         {
             collider.isTrigger = true;
             return collider;
@@ -290,7 +290,8 @@ namespace CloneDroneHost
             legs.AddComponent<MechLegsAnimator>().OwnerModel = model;
 
             model.FloorCollider = Kit.Make("FloorCollider", t, new Vector3(0f, 0.1f, 0f)).transform;
-            model.FloorCollider.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.2f, 0.6f);
+            // A trigger: the robot stands on its capsule, and what falls onto a robot falls past it to the floor.
+            trigger(model.FloorCollider.gameObject.AddComponent<BoxCollider>()).size = new Vector3(0.6f, 0.2f, 0.6f);
 
             model.ConstructionProps = Kit.Add<ConstructionProps>("ConstructionProps", t);
             model.ConstructionProps.UpperConstructionController = new RuntimeAnimatorController { name = "UpperConstruction" };
@@ -539,14 +540,17 @@ namespace CloneDroneHost
             floor.tag = Tags.Environment;
             BoxCollider floorBox = floor.AddComponent<BoxCollider>();
             // Wide enough to catch who is knocked out of the fight; it ends at the garbage shute in the east wall. Deep
-            // enough that who is knocked down into it (a mortar shell bursting above it) is lifted back onto it.
-            floorBox.center = new Vector3(-12.5f, -2f, 0f); floorBox.size = new Vector3(55f, 4f, 80f);
+            // enough that who is knocked 2 m down into it (a mortar shell bursting above it) stays in its upper half and is
+            // lifted back onto it (deeper, the engine would push it out of the side, as out of a wall).
+            floorBox.center = new Vector3(-12.5f, -3f, 0f); floorBox.size = new Vector3(55f, 6f, 80f);
             // Past the east wall it goes on north and south of the garbage room (which lies below the shute).
             GameObject eastFloor = Kit.Make("EastFloor", arena);
             eastFloor.tag = Tags.Environment;
             BoxCollider eastSouth = eastFloor.AddComponent<BoxCollider>(), eastNorth = eastFloor.AddComponent<BoxCollider>();
             eastSouth.center = new Vector3(27.5f, -0.5f, -23f); eastSouth.size = new Vector3(25f, 1f, 34f);
             eastNorth.center = new Vector3(27.5f, -0.5f, 23f); eastNorth.size = new Vector3(25f, 1f, 34f);
+            // Its walls stand at the floor's edges, open at the shute.
+            Kit.Walls(arena, new Vector3(-12.5f, 0f, 0f), 55f, 80f, 40f, 6f);
             for (int i = 0; i < 6; i++)
             {
                 float angle = (alternate ? 30f * i - 75f : 60f * i) * Mathf.Deg2Rad;

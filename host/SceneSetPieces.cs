@@ -83,6 +83,9 @@ namespace CloneDroneHost
             Floor("Floor", upgradeRoom, Vector3.zero, new Vector3(16f, 1f, 20f));
             Transform startArea = Kit.Make("StartArea", sceneRoot, new Vector3(-30f, -20f, -30f)).transform;
             Floor("Floor", startArea, new Vector3(-15f, 0f, 0f), new Vector3(40f, 1f, 20f));
+            // The rooms lie under the arena: their walls stop below its floor.
+            Kit.Walls(upgradeRoom, Vector3.zero, 16f, 20f, 14f);
+            Kit.Walls(startArea, new Vector3(-15f, 0f, 0f), 40f, 20f, 14f);
         }
 
         static void BuildLift(Transform sceneRoot)
