@@ -148,6 +148,33 @@ public class CombatTests
     }
 
     [Fact]
+    public void AnAISwordsmanSwingsAgainOnceItHasLandedFromItsJumpKick()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            game.Run("wait 1");
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            AIController ai = enemy.GetComponent<AIController>();
+            ai.enabled = false;
+            enemy.transform.position = player.transform.position + player.transform.forward * 2.5f;
+            enemy.transform.eulerAngles = new Vector3(0f, player.transform.eulerAngles.y + 180f, 0f);
+
+            // Its jump, then its kick in the air, as its AI presses them.
+            enemy.SetJumpKeyDown(true);
+            game.Run("frames 2");
+            enemy.SetUpKeyDown(true);
+            enemy.SetJumpKeyDown(true);
+            game.Run("frames 1");
+            Assert.True(player.HasFallenDown());
+
+            ai.enabled = true;
+            Assert.Contains("sound BeginSwordSwings", game.Run("wait 8"));
+        }
+    }
+
+    [Fact]
     public void ARobotKnockedOffBalanceSwingsAgainOnceItsAnimatorIsBackAtIdle()
     {
         using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{\"BlockSwords\":1,\"UnbalanceOpponent\":1}", "Story1")))
