@@ -65,9 +65,11 @@ public class MenuTests
         using (TestGame game = new TestGame())
         {
             game.StartStoryRound();
+            TimeManager.Instance.SetTimeScaleForSeconds(0.7f, 0.3f); // a hit slows the game for a moment
             game.Run("key Escape");
             Assert.Contains("GameUIRoot/EscMenu", game.Run("show"));
             Assert.Contains("time scale: 0", game.State());
+            Assert.Contains("time scale: 0", game.Run("wait 1", "state")); // the slow-down ended behind the menu
 
             game.Run("click GameUIRoot/EscMenu OnMainMenuClicked", "frames 2");
             string shown = game.Run("show", "state");

@@ -68,7 +68,7 @@ public class TimeManager : Singleton<TimeManager>
 			if (_timeUntilTimescaleRestored <= 0.0f && !Singleton<ErrorManager>.Instance.HasCrashed())
 			{
 				_hasDistortedTimeScale = false;
-				Time.timeScale = 1.0f;
+				Time.timeScale = _isGamePaused ? PausedTimeScale : 1.0f;
 			}
 		}
 		_lastRealTimeSinceStartup = Time.realtimeSinceStartup;
