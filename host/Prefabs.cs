@@ -626,7 +626,7 @@ namespace CloneDroneHost
         }
 
         // Arena1's layout whose floor sends waves of spikes across two bands, through the spawn points at z -4 and 6.
-        // FloorSpikePlane rounds the rows it passes each frame: the 55 m floor's 108 rows a second at 60 frames are two a frame.
+        // A wave crosses the 55 m floor's 108 rows in a second.
         Transform buildSpikeArena()
         {
             Transform arena = buildArena("SpikeArena", false);

@@ -65,4 +65,33 @@ public class HazardTests
             Assert.DoesNotContain(leg.GetComponent<Volume>().GetCurrentFrame().Voxels, voxel => voxel.Value == 1 || !voxel.Active);
         }
     }
+
+    [Fact]
+    public void ASawBladeStartingHalfwayAlongItsRunMovesAtItsFullSpeed()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story6", "Story1", "Story2", "Story3", "Story4", "Story5")))
+        {
+            game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked", "frames 2");
+            SawBlade sawBlade = Object.FindObjectsOfType<SawBlade>().First(blade => blade.transform.localPosition.x > 0f); // its spawner's offset is 0.5
+            Vector3 start = sawBlade.transform.position;
+            game.Run("wait 1");
+            Assert.Equal(3.5f, (sawBlade.transform.position - start).magnitude, 1); // 14 m in 4 s
+        }
+    }
+
+    [Fact]
+    public void ASlowWaveOfFloorSpikesStillRaisesSpikes()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story3", "Story1", "Story2")))
+        {
+            // A wave that crosses the floor in 4 s passes fewer than one row a frame.
+            Resources.Load<Transform>("Prefabs/Levels/SpikeArena").GetComponentInChildren<FloorSpikePlane>(true).TimeToTraverseArena = 4f;
+            string states = game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked");
+            for (int second = 0; second < 12; second++)
+            {
+                states += game.Run("wait 1", "state");
+            }
+            Assert.Contains("floor spikes up: ", states);
+        }
+    }
 }

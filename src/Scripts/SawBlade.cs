@@ -35,7 +35,7 @@ public class SawBlade : MonoBehaviour {
 
         transform.position = _startPosition + (offsetFraction*(_endPosition - _startPosition));
         _movingToEnd = true;
-        _moveVelocity = (_endPosition - transform.position)/_moveTime;
+        _moveVelocity = (_endPosition - _startPosition)/_moveTime;
         _timeElapsed = offsetFraction*moveTime;
     }
 

@@ -76,6 +76,7 @@ public class FloorSpikePlane : MonoBehaviour
             if (Time.time > _timeToTriggerNextWave) // only start wave after some time
             {
                 _rowIndex = 0;
+                _timeToTriggerNextSpikeRow = Time.time;
                 _isWaveActive = true;
             }
             else
@@ -84,7 +85,8 @@ public class FloorSpikePlane : MonoBehaviour
             }
         }
 
-        int numRows = Mathf.RoundToInt(_rowIndexIncreasePerSecond * Time.deltaTime);
+        int numRows = Mathf.FloorToInt((Time.time - _timeToTriggerNextSpikeRow) * _rowIndexIncreasePerSecond);
+        _timeToTriggerNextSpikeRow += numRows / _rowIndexIncreasePerSecond;
         for (int i = 0; i < numRows; i++)
         {
             _rowIndex++;
