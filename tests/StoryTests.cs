@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class StoryTests
@@ -91,6 +92,26 @@ public class StoryTests
             Assert.Equal(GarbageState.InGarbageShute, sword.State);
             game.Run("trigger GarbageManager/GarbageRoom/GarbageSorterTrigger " + game.Session.PathOf(sword.transform), "wait 5");
             Assert.Equal(GarbageState.Sorted, sword.State);
+        }
+    }
+
+    [Fact]
+    public void TheCommentatorsLookUpAtAPlayerAboveThem()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story2", "Story1")))
+        {
+            game.Run("click GameUIRoot/TitleScreenUI OnPlayStoryButtonClicked");
+            for (int frame = 0; frame < 1800 && SpeechAudioManager.Instance.IsAnyoneSpeaking(); frame++)
+            {
+                game.Run("frames 1");
+            }
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            player.GetComponent<Rigidbody>().isKinematic = true;
+            player.transform.position = new Vector3(0f, 20f, 0f); // above the booth (12 m up)
+            game.Run("wait 2");
+            CommentatorAnimator[] commentators = Object.FindObjectsOfType<CommentatorAnimator>();
+            Assert.NotEmpty(commentators);
+            Assert.All(commentators, commentator => Assert.True(commentator.HeadTransform.forward.y > 0.1f));
         }
     }
 }

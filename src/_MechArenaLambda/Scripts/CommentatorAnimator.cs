@@ -37,9 +37,10 @@ public class CommentatorAnimator : ISpeechAnimator
             {
                 Vector3 toPlayer = player.transform.position - transform.position;
                 HeadTransform.forward = toPlayer.normalized * 0.1f + 0.9f * HeadTransform.forward;
-                if (Mathf.Abs(HeadTransform.localEulerAngles.x) > MaxHeadXRotation)
+                float headXRotation = Mathf.DeltaAngle(0f, HeadTransform.localEulerAngles.x);
+                if (Mathf.Abs(headXRotation) > MaxHeadXRotation)
                 {
-                    HeadTransform.localEulerAngles = new Vector3(MaxHeadXRotation, HeadTransform.localEulerAngles.y, HeadTransform.localEulerAngles.z);
+                    HeadTransform.localEulerAngles = new Vector3(Mathf.Clamp(headXRotation, -MaxHeadXRotation, MaxHeadXRotation), HeadTransform.localEulerAngles.y, HeadTransform.localEulerAngles.z);
                 }
             }
         }
