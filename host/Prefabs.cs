@@ -372,7 +372,7 @@ namespace CloneDroneHost
             ai.VerticalCursorMovementPerRelativeRotation = 0.1f;
             ai.WaitBetweenAttacks = predictive ? Kit.Range(1.5f, 3f) : Kit.Range(2f, 4f);
             ai.WaitBetweenJumps = Kit.Range(8f, 15f); ai.JumpKickFrequency = Kit.Range(0.3f, 0.8f);
-            ai.AttackDuration = Kit.Range(0.6f, 1.2f);   // at least 0.2 s: a shorter draw takes a path that needs a camera animator
+            ai.AttackDuration = Kit.Range(0.6f, 1.2f);   // at least 0.2 s: a shorter draw abandons the arrow
             // The arrow flies from the arrow holder (1.3 m up) parallel to the aim from the feet: it meets the body at 1.3 to 1.8 m.
             ai.AimHeightRange = Kit.Range(0f, 0.5f); ai.RandomAimError = new Vector3(0.5f, 0.3f, 0.5f);
             ai.UsePredictiveAiming = predictive; ai.WaitBetweenAimMeasurements = 0.3f;

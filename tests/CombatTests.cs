@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using PicaVoxel;
 using UnityEngine;
 using Xunit;
@@ -258,6 +260,112 @@ public class CombatTests
             Assert.Contains("sound SwordImpacts", fight);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), effect => effect.name == "SwordHitVFX(Clone)");
             Assert.Contains(Object.FindObjectsOfType<LineRenderer>(), trail => trail.positionCount > 0);
+        }
+    }
+
+    [Fact]
+    public void ThePredictiveBowmanAndSpidertronMeasureHowFastThePlayerMoves()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story6", "Story1", "Story2", "Story3", "Story4", "Story5")))
+        {
+            game.RideIntoTheArena();
+            Object.FindObjectOfType<AISwordsmanController>().enabled = false;
+            FirstPersonMover player = CharacterTracker.Instance.GetPlayer();
+            EnemyFactory.Instance.SpawnEnemy(EnemyType.Bowman2, player.transform.position + player.transform.forward * 12f, player.transform.position);
+            AIBowmanController bowman = Object.FindObjectOfType<AIBowmanController>();
+            AIMortarWalkerController spidertron = Object.FindObjectOfType<AIMortarWalkerController>();
+            bowman.RandomAimError = Vector3.zero;
+            spidertron.RandomAimError = Vector3.zero;
+            bowman.enabled = false; bowman.enabled = true;
+            spidertron.enabled = false; spidertron.enabled = true;
+
+            game.Run("hold D", "wait 1");
+            Vector3 start = player.transform.position;
+            game.Run("wait 0.6", "release D");
+            Vector3 velocity = (player.transform.position - start) / 0.6f;
+
+            Assert.True(velocity.magnitude > 3f);
+            Assert.True((estimatedPlayerVelocity(bowman) - velocity).magnitude < 0.5f);
+            Assert.True((estimatedPlayerVelocity(spidertron) - velocity).magnitude < 0.5f);
+        }
+    }
+
+    static Vector3 estimatedPlayerVelocity(AIController ai)
+    {
+        return (Vector3)ai.GetType().GetField("_estimatedPlayerVelocity", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai);
+    }
+
+    [Fact]
+    public void ARobotWithNoBowDropsItsSwordWhenItDies()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            WeaponModel sword = enemy.GetCharacterModel().SwordTransform.GetComponent<WeaponModel>();
+            enemy.GetCharacterModel().BowTransform = null;
+
+            string printed = game.Run("click " + game.Session.PathOf(enemy.transform) + " Kill", "wait 2", "state");
+            Assert.DoesNotContain("exception", printed);
+            Assert.True(sword.IsWeaponDropped());
+            Assert.Contains("skill points: 1", printed);
+        }
+    }
+
+    [Fact]
+    public void ARobotLettingGoOfItsBowTooSoonPutsTheArrowAway()
+    {
+        using (TestGame game = new TestGame(prepareDataFolder: TestGame.SavedStory("{}", "Story3", "Story1", "Story2")))
+        {
+            game.RideIntoTheArena();
+            AIBowmanController ai = Object.FindObjectOfType<AIBowmanController>();
+            ai.enabled = false; // it takes up its bow
+            FirstPersonMover bowman = ai.GetComponent<FirstPersonMover>();
+
+            bowman.SetAttackKeyDown(true);
+            string printed = game.Run("frames 1");
+            bowman.SetAttackKeyDown(false);
+            bowman.SetAttackKeyUp(true);
+            printed += game.Run("frames 1");
+            bowman.SetAttackKeyUp(false);
+            printed += game.Run("wait 1");
+
+            Assert.Contains("sound BowDraw", printed);
+            Assert.DoesNotContain("exception", printed);
+            Assert.Empty(bowman.GetComponentsInChildren<ArrowProjectile>());
+            Assert.Empty(Object.FindObjectsOfType<ArrowProjectile>().Where(arrow => arrow.transform.parent == LevelSpecificWorldRoot.Instance.transform));
+        }
+    }
+
+    [Fact]
+    public void ASpineCutInThreeSeversEachSmallerPieceOnce()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.StartStoryRound();
+            FirstPersonMover enemy = (FirstPersonMover)CharacterTracker.Instance.GetEnemyCharacters()[0];
+            enemy.GetComponent<AIController>().enabled = false;
+            MechBodyPart spine = enemy.GetComponentsInChildren<MechBodyPart>().First(part => part.PartType == MechBodyPartType.Spine);
+
+            // The cut runs through two columns of the spine: a narrow piece, a middle one and a wide one are left.
+            Frame frame = spine.GetComponent<Volume>().GetCurrentFrame();
+            List<PicaVoxelPoint> cut = new List<PicaVoxelPoint>();
+            foreach (int x in new[] { 1, 4 })
+            {
+                for (int y = 0; y < frame.YSize; y++)
+                {
+                    for (int z = 0; z < frame.ZSize; z++)
+                    {
+                        PicaVoxelPoint point = new PicaVoxelPoint(x, y, z);
+                        frame.SetVoxelAtArrayPosition(point, new Voxel() { State = VoxelState.Active, Value = 1 });
+                        cut.Add(point);
+                    }
+                }
+            }
+            spine.DisconnectSegmentsAfterCut(cut, 1, Vector3.forward);
+
+            Transform[] severed = Object.FindObjectsOfType<Transform>().Where(piece => piece.name.EndsWith("SpineVolume") && piece.GetComponent<GarbageTarget>() != null).ToArray();
+            Assert.Equal(2, severed.Length);
         }
     }
 

@@ -548,7 +548,10 @@ public class FirstPersonMover : Character
 							Destroy(_nockedArrow.gameObject);
 							_nockedArrow = null;
 							_characterModel.SetUpperBool("HasNockedArrow", false);
-							CameraHolderAnimator.SetBool("HasNockedArrow", false);
+							if (CameraHolderAnimator != null)
+							{
+								CameraHolderAnimator.SetBool("HasNockedArrow", false);
+							}
 							
 							if (IsPlayer)
 							{
@@ -1088,7 +1091,7 @@ public class FirstPersonMover : Character
 		}
 		
 		Transform weaponTransform = (weaponType == WeaponType.Sword ? _characterModel.SwordTransform : _characterModel.BowTransform);
-		WeaponModel weaponModel = weaponTransform.GetComponent<WeaponModel>();
+		WeaponModel weaponModel = weaponTransform != null ? weaponTransform.GetComponent<WeaponModel>() : null;
 		if (weaponModel != null)
 		{
 			weaponModel.DropWeapon();

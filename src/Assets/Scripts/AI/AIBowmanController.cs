@@ -100,8 +100,6 @@ public class AIBowmanController : AIController
             return;
         }
 
-        _lastPlayerPosition = _playerTransform.position;
-
         if (_firstPersonMover.HasFallenDown())
         {
             int randomDirection = Random.Range(0, 4);

@@ -66,7 +66,6 @@ public class AIMortarWalkerController : AIController
 			_character.SetAttackKeyDown(false);
 			return;
 		}
-		_lastPlayerPosition = _playerTransform.position;
 		Vector3 diffPosition = _playerTransform.position + _aimOffset - transform.position;
 		float distanceToTarget = diffPosition.magnitude;
 

@@ -208,6 +208,7 @@ public class MechBodyPart : MonoBehaviour
                 // check other groups to see if any of them have a connection to a parent body part. 
                 // if one of them does have a parent body part
                 //      remove this group from own body parts and create new volume object
+                bool isCutOff = false;
                 for (int j = 0; j < partGroups.Count; j++)
                 {
                     if (partGroups[j] != currentGroup)
@@ -215,6 +216,7 @@ public class MechBodyPart : MonoBehaviour
                         if (partGroups[j].HasParentConnection )
                         {
                             CreateFreeChunkFromGroup(currentGroup, newDestroyedBodyParts, impactDirection);
+                            isCutOff = true;
                             break;
                         }
                     }
@@ -232,9 +234,9 @@ public class MechBodyPart : MonoBehaviour
                     }
                 }
 
-                if (otherGroupsWithoutChildConnectionFound)
+                if (otherGroupsWithoutChildConnectionFound || isCutOff)
                 {
-                    // ignore, don't cut off child parts in favor of a parent child connection
+                    // ignore: already cut off, or don't cut off child parts in favor of a parent child connection
                     continue; 
                 }
 
@@ -247,6 +249,7 @@ public class MechBodyPart : MonoBehaviour
                         if (partGroups[j].ChildPartsInGroup.Count != 0 && currentGroup.Positions.Count < partGroups[j].Positions.Count)
                         {
                             CreateFreeChunkFromGroup(currentGroup, newDestroyedBodyParts, impactDirection);    
+                            break;
                         }
                     }
                 }
