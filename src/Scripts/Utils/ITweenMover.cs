@@ -69,28 +69,30 @@ public class ITweenMover : MonoBehaviour
 
     void Update()
     {
-        _moveTween = advance(_moveTween);
-        _rotateTween = advance(_rotateTween);
-        _scaleTween = advance(_scaleTween);
-        _fieldOfViewTween = advance(_fieldOfViewTween);
+        advance(ref _moveTween);
+        advance(ref _rotateTween);
+        advance(ref _scaleTween);
+        advance(ref _fieldOfViewTween);
     }
 
-    private Tween advance(Tween tween)
+    // A finished tween is cleared before its callback runs, so a tween that the callback starts runs on.
+    private void advance(ref Tween tween)
     {
         if (tween == null)
         {
-            return null;
+            return;
         }
         float progress = tween.Duration <= 0f ? 1f : Mathf.Clamp01((Time.time - tween.StartTime) / tween.Duration);
         tween.Apply(progress);
         if (progress < 1f)
         {
-            return tween;
+            return;
         }
-        if (tween.OnComplete != null)
+        Action onComplete = tween.OnComplete;
+        tween = null;
+        if (onComplete != null)
         {
-            tween.OnComplete();
+            onComplete();
         }
-        return null;
     }
 }

@@ -14,6 +14,7 @@ public class VoxelVolumeConstructor : MonoBehaviour
     public void HideVolumeAndSetupSpawnData()
     {
         _spawnIndex = 0;
+        _reservedSpawnIndex = 0;
 
         Volume volume = GetComponent<Volume>();
        

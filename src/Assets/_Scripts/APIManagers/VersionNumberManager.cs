@@ -80,7 +80,7 @@ public class VersionNumberManager : Singleton<VersionNumberManager>
 		}
 
 		// example version string: 1.2.3
-		string[] currentTokens = _versionString.Split(".".ToCharArray());
+		string[] currentTokens = GetVersionString().Split(".".ToCharArray());
 		string[] remoteTokens = _remoteVersionString.Split(".".ToCharArray());
 
 		// make sure they are the same length
