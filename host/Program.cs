@@ -38,7 +38,7 @@ public static class Program
             settings.UpdateUrl = updateServer.Url;
         }
 
-        TextReader script = scriptPath == null ? Console.In : new StreamReader(scriptPath);
+        using TextReader script = scriptPath == null ? Console.In : new StreamReader(scriptPath);
         using (GameSession session = new GameSession(settings, Console.Out))
         {
             session.Start();

@@ -221,6 +221,7 @@ public class GameFlowManager : Singleton<GameFlowManager>
     {
         _hasRoundStarted = false;
         _hasWonRound = false;
+        _hasPlayerDied = false;
         var player = CharacterTracker.Instance.GetPlayer();
         if (player != null)
         {

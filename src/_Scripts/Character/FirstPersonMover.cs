@@ -350,7 +350,7 @@ public class FirstPersonMover : Character
 		
 		_horizontalCursorMovements[_horizontalMeasurementIndex] = _horizontalCursorMovement;
 		_horizontalMeasurementIndex++;
-		if (_horizontalMeasurementIndex >= _horizontalCursorMovements.Count - 1)
+		if (_horizontalMeasurementIndex >= _horizontalCursorMovements.Count)
 		{
 			_horizontalMeasurementIndex = 0;
 		}

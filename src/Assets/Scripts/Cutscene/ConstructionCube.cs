@@ -47,6 +47,7 @@ public class ConstructionCube : MonoBehaviour
         _numVoxelsToSpawn = voxelsToSpawn;
         _targetTransform = targetConstructor.transform;
         _targetTransformPositionLastFrame = _targetTransform.position;
+        _speed = 0f;
 
         _isFlyingToTarget = true;
     }

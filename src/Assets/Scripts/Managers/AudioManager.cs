@@ -32,6 +32,11 @@ public class AudioManager : Singleton<AudioManager>
         {
             speakers[i].AudioSource.volume = Singleton<SettingsManager>.Instance.GetCommentatorVolume();
         }
+        WorldAudioSource[] playingSounds = GetComponentsInChildren<WorldAudioSource>();
+        for (int i = 0; i < playingSounds.Length; i++)
+        {
+            playingSounds[i].GetComponent<AudioSource>().volume = Singleton<SettingsManager>.Instance.GetSoundVolume();
+        }
     }
 
     public void PlayClipGlobal(AudioClipDefinition clipDefinition, float delay = 0f)

@@ -615,7 +615,7 @@ public class MechBodyPart : MonoBehaviour
         List<PicaVoxelPoint> pointsCut = new List<PicaVoxelPoint>();
 
 
-        int edgeSamples = Mathf.CeilToInt(combinedDelta.magnitude / resolution);
+        int edgeSamples = Mathf.Max(1, Mathf.CeilToInt(combinedDelta.magnitude / resolution));
         for (int i = 0; i <= edgeSamples; i++)
         {
             Vector3 samplePosition = lastPosition + combinedDelta * (i / (float)edgeSamples);
