@@ -332,7 +332,7 @@ public class CombatTests
 
             Assert.Contains("sound BowDraw", printed);
             Assert.DoesNotContain("exception", printed);
-            Assert.Empty(bowman.GetComponentsInChildren<ArrowProjectile>());
+            Assert.Empty(bowman.GetComponentsInChildren<ArrowProjectile>(true));
             Assert.Empty(Object.FindObjectsOfType<ArrowProjectile>().Where(arrow => arrow.transform.parent == LevelSpecificWorldRoot.Instance.transform));
         }
     }
