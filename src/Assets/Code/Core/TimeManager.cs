@@ -67,8 +67,7 @@ public class TimeManager : Singleton<TimeManager>
 			_timeUntilTimescaleRestored -= realTimeDeltaTime;
 			if (_timeUntilTimescaleRestored <= 0.0f && !Singleton<ErrorManager>.Instance.HasCrashed())
 			{
-				_hasDistortedTimeScale = false;
-				Time.timeScale = _isGamePaused ? PausedTimeScale : 1.0f;
+				RestoreTimeScale();
 			}
 		}
 		_lastRealTimeSinceStartup = Time.realtimeSinceStartup;
