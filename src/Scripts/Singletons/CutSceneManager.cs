@@ -71,9 +71,9 @@ public class CutSceneManager : Singleton<CutSceneManager>
 
         Singleton<SpeechAudioManager>.Instance.StopCurrentSequence();
         Singleton<AudioManager>.Instance.PlayClipGlobal(Singleton<AudioLibrary>.Instance.ActivateClone);
-        Singleton<SpeechAudioManager>.Instance.PlayOneOffAudioClip("Name_" + currentFactSet.FirstName, SpeakerNames.NameAnnouncer, 1f, () =>
+        Singleton<SpeechAudioManager>.Instance.PlayOneOffAudioClip(SpeechAudioManager.NAME_PREFIX + currentFactSet.FirstName, SpeakerNames.NameAnnouncer, 1f, () =>
         {
-            Singleton<SpeechAudioManager>.Instance.PlayOneOffAudioClip("Name_" + currentFactSet.LastName, SpeakerNames.NameAnnouncer, 0f);
+            Singleton<SpeechAudioManager>.Instance.PlayOneOffAudioClip(SpeechAudioManager.NAME_PREFIX + currentFactSet.LastName, SpeakerNames.NameAnnouncer, 0f);
         }, -0.3f);
         
     }

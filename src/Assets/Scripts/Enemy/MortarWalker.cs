@@ -69,7 +69,6 @@ public class MortarWalker : Character
         {
             StartCoroutine(fireProjectiles());
             FireVFX.Play();
-            // csharpier-ignore
             _animator.Play("Fire", 0, 0f);
 
             Singleton<AudioManager>.Instance.PlayClipAtTransform(
@@ -102,7 +101,6 @@ public class MortarWalker : Character
         {
             _lastRotationTime = Time.time;
             _rotationSpeed = _relativeHeadRotationY / TimeToRotate;
-            // csharpier-ignore
             _animator.Play("RotateRight", 0, 0f);
         }
 
@@ -214,7 +212,6 @@ public class MortarWalker : Character
             knockbackOnImpact
         );
 
-        // csharpier-ignore
         for (int i = 0; i < disconnectedBodyParts.Count; i++)
         {
             if (disconnectedBodyParts[i].PartType == MechBodyPartType.PowerCrystal)

@@ -74,7 +74,6 @@ public class ExplodeWhenCut : MonoBehaviour
             BodyPartsToHide[i].gameObject.SetActive(false);
         }
 
-        // csharpier-ignore
         for (int i = 0; i < BodyPartsToExplode.Length; i++)
         {
             float explosionRadius = KillingExplosionRadius > 0f && shouldKillEnemy

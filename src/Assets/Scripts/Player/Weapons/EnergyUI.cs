@@ -139,7 +139,6 @@ public class EnergyUI : MonoBehaviour
 
     private void Update()
     {
-        // csharpier-ignore
         if (
             InsufficientEnergyText.gameObject.activeSelf
             && Time.time > _timeToHideInsufficientEnergyLabel
