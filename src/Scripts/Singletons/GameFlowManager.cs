@@ -108,7 +108,7 @@ public class GameFlowManager : Singleton<GameFlowManager>
 
     public FirstPersonMover SpawnPlayer(Transform spawnPoint, bool destroyConstructionProps, bool assignMainPlayer)
     {
-        var firstPerson = GameObject.Instantiate(PlayerPrefab) as FirstPersonMover;
+        var firstPerson = GameObject.Instantiate(PlayerPrefab);
         firstPerson.transform.SetParent(WorldRoot.Instance.transform, false);
         firstPerson.transform.position = spawnPoint.position;
         firstPerson.transform.eulerAngles = spawnPoint.eulerAngles;

@@ -97,8 +97,8 @@ public class UpgradeStation : MonoBehaviour {
 
 		// Player is close
 		if (vectorToPlayer.magnitude < MaxActivationDistance && !Singleton<InputManager>.Instance.IsCursorEnabled() && !_isHoldingPlayer && Time.time > _lastPlayerReleaseTime + WaitBetweenGrabs) {
-			if (!UpgradePressE.gameObject.activeSelf) {
-				UpgradePressE.gameObject.SetActive(true);
+			if (!UpgradePressE.activeSelf) {
+				UpgradePressE.SetActive(true);
 				UpgradePressE.GetComponent<FollowWorldTransform>().UpdatePosition();
 				UpgradePressE.GetComponent<Animator>().Play("Show", 0, 0.0f);
 			}
@@ -109,7 +109,7 @@ public class UpgradeStation : MonoBehaviour {
 		}
 		// Player is far away
 		else {
-			UpgradePressE.gameObject.SetActive(false);
+			UpgradePressE.SetActive(false);
 		}
 	}
 
@@ -145,7 +145,7 @@ public class UpgradeStation : MonoBehaviour {
 		MoveLocalToZero moveToHand = player.gameObject.AddComponent<MoveLocalToZero>();
 		moveToHand.StartMoving(MoveToHandTime, null);
 		
-		RobotSpine.RotateTo(new Vector3(0.0f, 0.0f, 0.0f), FaceForwardHash, null);
+		RobotSpine.RotateTo(Vector3.zero, FaceForwardHash, null);
 	}
 
 

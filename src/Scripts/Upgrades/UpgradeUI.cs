@@ -90,7 +90,7 @@ public class UpgradeUI : MonoBehaviour {
 			float childAngle = parentAngle - totalAngleOffset * 0.5f + localAngleIncrement * i;
 
 			// Z-axis (rotation)
-			RectTransform iconLine = Instantiate(IconLinePrefab) as RectTransform;
+			RectTransform iconLine = Instantiate(IconLinePrefab);
 			iconLine.SetParent(IconContainer, false);
 			iconLine.SetAsFirstSibling();
 			iconLine.anchoredPosition = rootPosition;
@@ -98,7 +98,7 @@ public class UpgradeUI : MonoBehaviour {
 			iconLine.sizeDelta = new Vector2(UpgradeLevelRadius, iconLine.sizeDelta.y);
 
 			// Icon
-			UpgradeUIIcon icon = Instantiate(IconPrefab) as UpgradeUIIcon;
+			UpgradeUIIcon icon = Instantiate(IconPrefab);
 			icon.transform.SetParent(IconContainer, false);
 			
 			Vector2 dimensions = UpgradeLevelRadius * new Vector2(Mathf.Cos(childAngle), Mathf.Sin(childAngle));
@@ -133,7 +133,7 @@ public class UpgradeUI : MonoBehaviour {
 
 
 	public void CreateUpgradedVFX(Vector2 anchoredPosition) {
-		RectTransform upgradeVFX = Instantiate(UpgradeVFX) as RectTransform;
+		RectTransform upgradeVFX = Instantiate(UpgradeVFX);
 		upgradeVFX.SetParent(this.transform, false);
 		upgradeVFX.SetAsFirstSibling();
 		upgradeVFX.anchoredPosition = anchoredPosition;

@@ -414,7 +414,7 @@ public class FirstPersonMover : Character
 			cameraLookAtDiff = Mathf.DeltaAngle(transform.eulerAngles.y, desiredCameraAngle);
 		}
 		
-		float updateDeltaTime = Time.timeScale == 0 ? 1f / (float)60 : Time.deltaTime;
+		float updateDeltaTime = Time.timeScale == 0 ? 1f / 60f : Time.deltaTime;
 		desiredAngle += (4.0f * updateDeltaTime * Mathf.DeltaAngle(CameraHolderTransform.localEulerAngles.y, cameraLookAtDiff) * _cameraLookAtSpeedMultiplier);
 		_characterModel.transform.localEulerAngles += new Vector3(0f, (Mathf.DeltaAngle(_characterModel.transform.localEulerAngles.y, rotateToAngle) * 0.05f), 0f);
 		CameraHolderTransform.localEulerAngles = new Vector3(newTilt, desiredAngle, 0f);
@@ -959,53 +959,51 @@ public class FirstPersonMover : Character
 		}
 		
 		bool playDefaultHitReact = true;
+		foreach (MechBodyPart disconnectedBodyPart in disconnectedBodyParts)
 		{
-			foreach (MechBodyPart disconnectedBodyPart in disconnectedBodyParts)
+			_damagedBodyParts[disconnectedBodyPart.PartType] = true;
+			
+			if (disconnectedBodyPart.PartType == MechBodyPartType.RightArm ||
+			    disconnectedBodyPart.PartType == MechBodyPartType.Head ||
+			    disconnectedBodyPart.PartType == MechBodyPartType.Spine ||
+			    (IsDamaged(MechBodyPartType.LeftLeg) && IsDamaged(MechBodyPartType.RightLeg)))
 			{
-				_damagedBodyParts[disconnectedBodyPart.PartType] = true;
-				
-				if (disconnectedBodyPart.PartType == MechBodyPartType.RightArm ||
-				    disconnectedBodyPart.PartType == MechBodyPartType.Head ||
-				    disconnectedBodyPart.PartType == MechBodyPartType.Spine ||
-				    (IsDamaged(MechBodyPartType.LeftLeg) && IsDamaged(MechBodyPartType.RightLeg)))
+				_isAlive = false;
+			}
+			
+			if (disconnectedBodyPart.PartType == MechBodyPartType.RightArm)
+			{
+				dropWeapon(WeaponType.Sword);
+			}
+			
+			if (disconnectedBodyPart.PartType == MechBodyPartType.LeftArm)
+			{
+				// If this character was just using the bow, it should just die, since it can't do anything.
+				// The player doesn't have to worry about this to "not die".
+				if (!IsPlayer && GetEquippedWeaponType() == WeaponType.Bow)
 				{
 					_isAlive = false;
 				}
 				
-				if (disconnectedBodyPart.PartType == MechBodyPartType.RightArm)
-				{
-					dropWeapon(WeaponType.Sword);
-				}
+				dropWeapon(WeaponType.Bow);
 				
-				if (disconnectedBodyPart.PartType == MechBodyPartType.LeftArm)
+				// Try switching to the sword, if it's here. If it's not, just let them run around until they die.
+				if (_isAlive && _equippedWeapons.Contains(WeaponType.Sword))
 				{
-					// If this character was just using the bow, it should just die, since it can't do anything.
-					// The player doesn't have to worry about this to "not die".
-					if (!IsPlayer && GetEquippedWeaponType() == WeaponType.Bow)
+					// Wait a bit to switch weapons.
+					Singleton<DelegateScheduler>.Instance.Schedule(() =>
 					{
-						_isAlive = false;
-					}
-					
-					dropWeapon(WeaponType.Bow);
-					
-					// Try switching to the sword, if it's here. If it's not, just let them run around until they die.
-					if (_isAlive && _equippedWeapons.Contains(WeaponType.Sword))
-					{
-						// Wait a bit to switch weapons.
-						Singleton<DelegateScheduler>.Instance.Schedule(() =>
+						if (_currentWeapon == WeaponType.None)
 						{
-							if (_currentWeapon == WeaponType.None)
-							{
-								SetEquippedWeaponType(WeaponType.Sword);
-							}
-						}, 1.5f);
-						
-						if (!HasFallenDown())
-						{
-							_characterModel.PlayUpper("DroppedBow_SwitchToSword");
-							_hitReactionsDisabledUntil = Time.time + 1f;
-							playDefaultHitReact = false;
+							SetEquippedWeaponType(WeaponType.Sword);
 						}
+					}, 1.5f);
+					
+					if (!HasFallenDown())
+					{
+						_characterModel.PlayUpper("DroppedBow_SwitchToSword");
+						_hitReactionsDisabledUntil = Time.time + 1f;
+						playDefaultHitReact = false;
 					}
 				}
 			}
@@ -1169,7 +1167,7 @@ public class FirstPersonMover : Character
 	private void beginBounceSword()
 	{
 		_characterModel.SetUpperBool("BounceSword", true);
-		base.Invoke("resetSwordBounce", 0.1f);
+		Invoke("resetSwordBounce", 0.1f);
 		_characterModel.SwordHitArea.SetSwordCuttingEnabled(false);
 	}
 	

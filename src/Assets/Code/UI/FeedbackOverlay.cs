@@ -10,8 +10,8 @@ public class FeedbackOverlay : MonoBehaviour
 		if (Singleton<MetagameProgressManager>.Instance.HasBeatenFirstLevelOnce())
 		{
 			gameObject.SetActive(true);
-			SmallFeedbackButton.gameObject.SetActive(Singleton<SettingsManager>.Instance.HasSentFeedback());
-			FeedbackPanel.gameObject.SetActive(!Singleton<SettingsManager>.Instance.HasSentFeedback());
+			SmallFeedbackButton.SetActive(Singleton<SettingsManager>.Instance.HasSentFeedback());
+			FeedbackPanel.SetActive(!Singleton<SettingsManager>.Instance.HasSentFeedback());
 		}
 		else
 		{
@@ -27,8 +27,8 @@ public class FeedbackOverlay : MonoBehaviour
 	public void OnFeedbackButtonClicked()
 	{
 		LaunchFeedbackForm();
-		SmallFeedbackButton.gameObject.SetActive(Singleton<SettingsManager>.Instance.HasSentFeedback());
-		FeedbackPanel.gameObject.SetActive(!Singleton<SettingsManager>.Instance.HasSentFeedback());
+		SmallFeedbackButton.SetActive(Singleton<SettingsManager>.Instance.HasSentFeedback());
+		FeedbackPanel.SetActive(!Singleton<SettingsManager>.Instance.HasSentFeedback());
 	}
 
 	public static void LaunchFeedbackForm()

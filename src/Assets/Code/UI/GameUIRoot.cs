@@ -32,7 +32,7 @@ public class GameUIRoot : Singleton<GameUIRoot>
 		DebugMenu.gameObject.SetActive(false);
 		SettingsMenu.Hide();
 		EscMenu.Hide();
-		YouWinMessage.gameObject.SetActive(false);
+		YouWinMessage.SetActive(false);
 		GhostWinUI.Hide();
 		TutorialOverlay.Hide();
 		TutorialOverlayBow.Hide();
@@ -120,7 +120,7 @@ public class GameUIRoot : Singleton<GameUIRoot>
 
 	public void ShowYouWinMessage()
 	{
-		YouWinMessage.gameObject.SetActive(true);
+		YouWinMessage.SetActive(true);
 	}
 
 	public void SetCursorEnabledLockedOn(bool value)

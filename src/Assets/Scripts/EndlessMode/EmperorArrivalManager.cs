@@ -36,8 +36,7 @@ public class EmperorArrivalManager : Singleton<EmperorArrivalManager>
 
     void refreshEmperorVisibilty()
     {
-        if ((Singleton<MetagameProgressManager>.Instance.HasReached(MetagameProgress.P1_EmperorArrived) || Singleton<GameFlowManager>.Instance.GetCurrentGameMode() == GameMode.Endless)
-        )
+        if (Singleton<MetagameProgressManager>.Instance.HasReached(MetagameProgress.P1_EmperorArrived) || Singleton<GameFlowManager>.Instance.GetCurrentGameMode() == GameMode.Endless)
         {
             EmperorSectionGO.SetActive(true);
 
@@ -163,7 +162,7 @@ public class EmperorArrivalManager : Singleton<EmperorArrivalManager>
             Transform vfx = Instantiate<Transform>(vfxPrefab);
             Vector3 position = _hiddenEnemyCharacters[i].transform.position;
             position.y = 0;
-            vfx.transform.position = position;
+            vfx.position = position;
         }
 
         Singleton<CameraShaker>.Instance.ShakeCamera(0.1f, 0.5f);

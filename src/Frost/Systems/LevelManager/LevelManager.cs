@@ -111,8 +111,7 @@ public class LevelManager : Singleton<LevelManager>
             int currentLevelIndex = levelDescriptions.IndexOf(currentLevelDescription);
             if (currentLevelIndex + 1 < levelDescriptions.Count)
             {
-                LevelDescription levelDescription = levelDescriptions[currentLevelIndex + 1];
-                return levelDescription.LevelID;
+                return levelDescriptions[currentLevelIndex + 1].LevelID;
             }
         }
         return null;
@@ -179,9 +178,9 @@ public class LevelManager : Singleton<LevelManager>
         currentLevelDescription = GetCurrentLevelDescription();
         _lastSpawnedLevelID = currentLevelDescription.LevelID;
         Transform levelPrefab = Resources.Load<Transform>("Prefabs/Levels/" + currentLevelDescription.PrefabName);
-        _currentLevelTransform = UnityEngine.Object.Instantiate(levelPrefab);
+        _currentLevelTransform = Instantiate(levelPrefab);
         _currentLevelTransform.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, false);
-        SpawnPoint[] allSpawnPoints = UnityEngine.Object.FindObjectsOfType<SpawnPoint>();
+        SpawnPoint[] allSpawnPoints = FindObjectsOfType<SpawnPoint>();
         Singleton<CharacterTracker>.Instance.ResetEnemySpawnedCount();
         for (int i = 0; i < currentLevelDescription.EnemyCounts.Count; i++)
         {
@@ -238,7 +237,7 @@ public class LevelManager : Singleton<LevelManager>
         Transform worldRoot = Singleton<LevelSpecificWorldRoot>.Instance.transform;
         for (int i = 0; i < worldRoot.childCount; i++)
         {
-            UnityEngine.Object.Destroy(worldRoot.GetChild(i).gameObject);
+            Destroy(worldRoot.GetChild(i).gameObject);
         }
     }
 

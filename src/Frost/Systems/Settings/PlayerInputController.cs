@@ -37,13 +37,13 @@ public class PlayerInputController : MonoBehaviour
             return;
         }
         float sensitivity = Singleton<SettingsManager>.Instance.GetMouseSensitivity();
-        int invertMouseFactor = Singleton<SettingsManager>.Instance.GetInvertMouse() ? (-1) : 1;
+        int invertMouseFactor = Singleton<SettingsManager>.Instance.GetInvertMouse() ? -1 : 1;
         _character.SetUpKeyDown(Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow));
         _character.SetDownKeyDown(Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow));
         _character.SetRightKeyDown(Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow));
         _character.SetLeftKeyDown(Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow));
         _character.SetJumpKeyDown(Input.GetKeyDown(KeyCode.Space));
-        _character.SetVerticalCursorMovement(Input.GetAxis("Mouse Y") * sensitivity * (float)invertMouseFactor);
+        _character.SetVerticalCursorMovement(Input.GetAxis("Mouse Y") * sensitivity * invertMouseFactor);
         _character.SetHorizontalCursorMovement(Input.GetAxis("Mouse X") * sensitivity);
         _character.SetAttackKeyDown(Input.GetMouseButtonDown(0));
         _character.SetAttackKeyUp(Input.GetMouseButtonUp(0));

@@ -18,12 +18,12 @@ public class GhostFace : MonoBehaviour
         for (int i = 0; i < FacePoints.Length; i++)
         {
             FacePoints[i].Rotate(FaceRotationSpeed * Time.deltaTime);
-            FacePoints[i].transform.position += new Vector3(FaceMoveRange.GetRandomValue(), FaceMoveRange.GetRandomValue(), FaceMoveRange.GetRandomValue()) * Time.deltaTime;
+            FacePoints[i].position += new Vector3(FaceMoveRange.GetRandomValue(), FaceMoveRange.GetRandomValue(), FaceMoveRange.GetRandomValue()) * Time.deltaTime;
         }
         for (int i = 0; i < HairPoints.Length; i++)
         {
             HairPoints[i].Rotate(HairRotationSpeed * Time.deltaTime);
-            HairPoints[i].transform.position += new Vector3(HairMoveRange.GetRandomValue(), HairMoveRange.GetRandomValue(), HairMoveRange.GetRandomValue()) * Time.deltaTime;
+            HairPoints[i].position += new Vector3(HairMoveRange.GetRandomValue(), HairMoveRange.GetRandomValue(), HairMoveRange.GetRandomValue()) * Time.deltaTime;
         }
     }
 }

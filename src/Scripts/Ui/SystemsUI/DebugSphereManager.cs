@@ -6,7 +6,7 @@ public class DebugSphereManager : Singleton<DebugSphereManager>
 
     public void SpawnDebugSphere(Vector3 worldPosition)
     {
-        Transform sphere = (Transform) Instantiate(DebugSpherePrefab);
+        Transform sphere = Instantiate(DebugSpherePrefab);
         sphere.SetParent(transform);
         sphere.position = worldPosition;
     }

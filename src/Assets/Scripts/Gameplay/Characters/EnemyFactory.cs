@@ -17,8 +17,8 @@ public class EnemyFactory : Singleton<EnemyFactory>
 		EnemyConfiguration enemyConfig = GetEnemyConfiguration(enemyType);
 		Transform enemyTransform = Instantiate<Transform>(enemyConfig.EnemyPrefab);
 		enemyTransform.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, false);
-		enemyTransform.transform.position = spawnPosition;
-		enemyTransform.transform.eulerAngles = new Vector3(0f, WorldQueries.GetRotationYFromDirection(lookAtPoint - spawnPosition), 0f);
+		enemyTransform.position = spawnPosition;
+		enemyTransform.eulerAngles = new Vector3(0f, WorldQueries.GetRotationYFromDirection(lookAtPoint - spawnPosition), 0f);
 
 		// remember spawn position
 		Character character = enemyTransform.GetComponent<Character>();
