@@ -65,8 +65,7 @@ public class HumanFactsManager : Singleton<HumanFactsManager>
 
     public Color GetCurrentColorValue()
     {
-        var humanFacts = GetFavColor(GetCurrentHumanFacts().FavouriteColorIndex);
-        return humanFacts.ColorValue;
+        return GetFavColor(GetCurrentHumanFacts().FavouriteColorIndex).ColorValue;
     }
 
     public HumanFavouriteColor GetFavColor(int favouriteColorIndex)

@@ -91,7 +91,7 @@ public class AIGarbageRobotController : AIController
 					_flyingToGarbage = false;
 				}
 			}
-			else if (!_flyingToGarbage)
+			else
 			{
 				Transform target = Singleton<GarbageManager>.Instance.GetTargetGarbageDropTransform();
 				_garbageRobot.SetTargetMovePosition(target.position + TargetOffset, onMoveArrived);

@@ -184,10 +184,8 @@ public class AIMortarWalkerController : AIController
         
 		Vector3 fireDirection = _mortarWalker.GetFireDirection();
 		Vector3 fireDirectionFlatY = new Vector3(fireDirection.x, 0f, fireDirection.z);
-		float fireDirectionFlatYMagnitude = fireDirectionFlatY.magnitude;
-		float fireDirectionAngleY = fireDirection.y;
 
-		float firingAngle = Mathf.Atan2 (fireDirectionAngleY, fireDirectionFlatYMagnitude);
+		float firingAngle = Mathf.Atan2 (fireDirection.y, fireDirectionFlatY.magnitude);
 
 		float p0Radius = Mathf.Abs(distanceHorizontal * Mathf.Tan(firingAngle) - posDiff.y);
 		if (p0Radius == 0f)

@@ -18,7 +18,7 @@ public class VoxelVolumeConstructor : MonoBehaviour
 
         Volume volume = GetComponent<Volume>();
        
-        _currentFrame = GetComponent<Volume>().GetCurrentFrame();
+        _currentFrame = volume.GetCurrentFrame();
 
         _originalVoxelsAtPositions = new List<VoxelAtPosition>();
 
