@@ -12,14 +12,14 @@ public class AttackManager : Singleton<AttackManager>
 
     public void CreateSwordBlockVFX(Vector3 position)
     {
-        Transform newPrefab = Instantiate(SwordBlockVFXPrefab);
-        newPrefab.position = position;
+        Transform blockVFX = Instantiate(SwordBlockVFXPrefab);
+        blockVFX.position = position;
     }
 
     public void CreateSwordHitVFX(Vector3 position)
     {
-        Transform newPrefab = Instantiate(SwordHitVFXPrefab);
-        newPrefab.position = position;
+        Transform hitVFX = Instantiate(SwordHitVFXPrefab);
+        hitVFX.position = position;
     }
 
     public int GetNextAttackID()

@@ -18,10 +18,10 @@ public class CloneManager : Singleton<CloneManager>
 	public void CreateClone()
 	{
 		Singleton<GameDataManager>.Instance.IncreaseNumClones(1);
-		Singleton<DelegateScheduler>.Instance.Schedule(closeUIAndCreatePhysicalClone, Singleton<UpgradeManager>.Instance.CloseUIDelay + 0.8f);
+		Singleton<DelegateScheduler>.Instance.Schedule(createPhysicalClone, Singleton<UpgradeManager>.Instance.CloseUIDelay + 0.8f);
 	}
 
-	private void closeUIAndCreatePhysicalClone()
+	private void createPhysicalClone()
 	{
 		CloneArea.CreateNewClone();
 

@@ -126,9 +126,9 @@ public class AIBowmanController : AIController
         {
             float dt = Time.time - _lastAimTime;
 
-            Vector3 toPlayer = _playerTransform.position - _lastPlayerPosition + _randomAimErrorAppliedToThisAim;
+            Vector3 playerDisplacement = _playerTransform.position - _lastPlayerPosition + _randomAimErrorAppliedToThisAim;
 
-            _estimatedPlayerVelocity = toPlayer / dt;
+            _estimatedPlayerVelocity = playerDisplacement / dt;
 
             _lastPlayerPosition = _playerTransform.position;
             _lastAimTime = Time.time;

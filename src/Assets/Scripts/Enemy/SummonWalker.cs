@@ -229,16 +229,16 @@ public class SummonWalker : Character
     private VoxelVolumeConstructor getConstructorWithUnclaimedVoxels()
     {
         VoxelVolumeConstructor constructor = null;
-        float bestDistance = float.MaxValue;
+        float lowestTargetY = float.MaxValue;
         for (int i = 0; i < _constructors.Count; i++)
         {
             if (_constructors[i].HasUnclaimedVoxels())
             {
-                float distance = _constructors[i].GetUnclaimedSpawnTarget(
+                float targetY = _constructors[i].GetUnclaimedSpawnTarget(
                     VoxelsSpawnedPerCube).y;
-                if (distance < bestDistance)
+                if (targetY < lowestTargetY)
                 {
-                    bestDistance = distance;
+                    lowestTargetY = targetY;
                     constructor = _constructors[i];
                 }
             }

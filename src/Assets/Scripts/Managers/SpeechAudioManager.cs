@@ -359,15 +359,15 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 		float[] audioData = new float[audioClip.samples * audioClip.channels];
 		audioClip.GetData(audioData, 0);
 
-		float astFreq = audioData.Length / audioClip.length;
-		int numSamplePerAverage = Mathf.RoundToInt(astFreq * averagePeriod);
+		float samplesPerSecond = audioData.Length / audioClip.length;
+		int numSamplePerAverage = Mathf.RoundToInt(samplesPerSecond * averagePeriod);
 
 		int countToAverageUpTo = Mathf.FloorToInt((float)audioData.Length / numSamplePerAverage);
 
 		for(int i = 0; i < countToAverageUpTo; i++)
 		{
 			float averageTotal = 0;
-			int startingIndex = (int)(i * numSamplePerAverage);
+			int startingIndex = i * numSamplePerAverage;
 
 			for(int j = startingIndex; j < startingIndex + numSamplePerAverage && j < audioData.Length; j++)
 			{
@@ -375,7 +375,6 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 			}
 
 			averages.Add(averageTotal / numSamplePerAverage);
-			averageTotal = 0;
 		}
 
 		return averages;
@@ -433,7 +432,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 		}
 	
 		// Get lowest variant count
-		List<SpeechSequence> potentialSentences = new List<SpeechSequence>();
+		List<SpeechSequence> potentialSequences = new List<SpeechSequence>();
 		int lowestPlayCount = 1000000;
 		
 		for(int i = 0; i < _speechSequences.Count; i++)
@@ -444,21 +443,21 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 
 				if(playCount == lowestPlayCount)
 				{
-					potentialSentences.Add(_speechSequences[i]);
+					potentialSequences.Add(_speechSequences[i]);
 				}
 				else if(playCount < lowestPlayCount)
 				{
 					lowestPlayCount = playCount;
 
-					potentialSentences.Clear();
-					potentialSentences.Add(_speechSequences[i]);
+					potentialSequences.Clear();
+					potentialSequences.Add(_speechSequences[i]);
 				}
 			}
 		}
 
-		if(potentialSentences.Count > 0)
+		if(potentialSequences.Count > 0)
 		{
-			return potentialSentences[Random.Range(0, potentialSentences.Count)];
+			return potentialSequences[Random.Range(0, potentialSequences.Count)];
 		}
 		else
 		{

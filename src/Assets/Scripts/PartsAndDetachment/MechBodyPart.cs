@@ -342,25 +342,25 @@ public class MechBodyPart : MonoBehaviour
 
     public List<MechBodyPart> DetachChildBodyParts(Transform newParent, List<MechBodyPart> childPartsToDetach)
     {
-        List<MechBodyPart> addMatchesToBodyPartList = new List<MechBodyPart>();
+        List<MechBodyPart> childrenOfDetachedParts = new List<MechBodyPart>();
 
         for (int i = 0; i < childPartsToDetach.Count; i++)
         {
-            childPartsToDetach[i].addChildrenRecursivelyToList(addMatchesToBodyPartList);
+            childPartsToDetach[i].addChildrenRecursivelyToList(childrenOfDetachedParts);
         }
 
         for (int i = 0; i < transform.parent.childCount; i++)
         {
-            Transform parent = transform.parent.GetChild(i);
-            if (parent != transform)
+            Transform sibling = transform.parent.GetChild(i);
+            if (sibling != transform)
             {
-                moveMatchingChildBodyParts(parent, newParent, childPartsToDetach, addMatchesToBodyPartList);
+                moveMatchingChildBodyParts(sibling, newParent, childPartsToDetach, childrenOfDetachedParts);
 
             }
         }
 
        
-        return addMatchesToBodyPartList;
+        return childrenOfDetachedParts;
     }
 
     private void addChildrenRecursivelyToList(List<MechBodyPart> childList)
@@ -636,7 +636,7 @@ public class MechBodyPart : MonoBehaviour
                         PicaVoxelPoint voxelArrayPos = currentFrame.GetVoxelArrayPosition(samplePosition);
                         if (HasDestroyedVoxel(voxelArrayPos)) continue; // voxel was already destroyed by another sample
 
-                        hasAnyHits = true; ;
+                        hasAnyHits = true;
                         // damage around voxel
                         for (int k = -voxelDestructionRadius; k <= voxelDestructionRadius; k++)
                         {

@@ -103,17 +103,17 @@ public class SettingsManager : Singleton<SettingsManager>
 
     public string[] GetScreenResolutionStrings()
     {
-        string[] array = new string[Screen.resolutions.Length];
+        string[] resolutionStrings = new string[Screen.resolutions.Length];
         for (int i = 0; i < Screen.resolutions.Length; i++)
         {
             Resolution resolution = Screen.resolutions[i];
-            array[i] = resolution.width + " x " + resolution.height;
+            resolutionStrings[i] = resolution.width + " x " + resolution.height;
             if (Screen.currentResolution.width == resolution.width && Screen.currentResolution.height == resolution.height)
             {
-                array[i] += " (native)";
+                resolutionStrings[i] += " (native)";
             }
         }
-        return array;
+        return resolutionStrings;
     }
 
     public int GetCurrentScreenResolutionIndex()
@@ -131,8 +131,7 @@ public class SettingsManager : Singleton<SettingsManager>
 
     public void SetQuality(int qualityIndex)
     {
-        string qualityName = QualitySettings.names[qualityIndex];
-        _data.QualityName = qualityName;
+        _data.QualityName = QualitySettings.names[qualityIndex];
         saveData();
         QualitySettings.SetQualityLevel(qualityIndex, applyExpensiveChanges: true);
     }

@@ -11,11 +11,11 @@ public class SeveredVolumeGenerator : Singleton<SeveredVolumeGenerator>
 
 	public Transform CreateVolumeCopy(Volume original, List<VoxelAtPosition> voxelsToCreate, Vector3 impactDirection)
 	{
-		Transform headTransform = Instantiate(SeveredBodyPartPrefab);
-		Volume copy = headTransform.GetComponentInChildren<Volume>();
+		Transform severedPartTransform = Instantiate(SeveredBodyPartPrefab);
+		Volume copy = severedPartTransform.GetComponentInChildren<Volume>();
 
-		headTransform.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, false);
-		headTransform.gameObject.name += original.gameObject.name;
+		severedPartTransform.SetParent(Singleton<LevelSpecificWorldRoot>.Instance.transform, false);
+		severedPartTransform.gameObject.name += original.gameObject.name;
 
 		// setting volume properties
 		copy.VoxelSize = original.VoxelSize;
@@ -26,9 +26,9 @@ public class SeveredVolumeGenerator : Singleton<SeveredVolumeGenerator>
 		copy.Material = original.Material;
 
 		// setting positioning properties
-		headTransform.position = original.transform.position;
-		headTransform.localScale = original.transform.lossyScale;
-		headTransform.rotation = original.transform.rotation;
+		severedPartTransform.position = original.transform.position;
+		severedPartTransform.localScale = original.transform.lossyScale;
+		severedPartTransform.rotation = original.transform.rotation;
 
 		// setting frame;
 		Frame copyFrame = copy.GetCurrentFrame();
@@ -56,12 +56,12 @@ public class SeveredVolumeGenerator : Singleton<SeveredVolumeGenerator>
 			copyBodyPart.CanBeDamagedByEnvironment = origBodyPart.CanBeDamagedByEnvironment;
 		}
 
-		headTransform.GetComponent<Rigidbody>().velocity = impactDirection * SeveredPartVelocity + new Vector3(0, 7, 0);
+		severedPartTransform.GetComponent<Rigidbody>().velocity = impactDirection * SeveredPartVelocity + new Vector3(0, 7, 0);
 
 		// set proper sound on land
-		headTransform.GetComponent<PlaySoundOnHitGround>().SetClip(Singleton<AudioLibrary>.Instance.BodyPartsHitGround);
+		severedPartTransform.GetComponent<PlaySoundOnHitGround>().SetClip(Singleton<AudioLibrary>.Instance.BodyPartsHitGround);
 
-		return headTransform;
+		return severedPartTransform;
 	}
 
 }

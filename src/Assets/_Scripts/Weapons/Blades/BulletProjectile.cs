@@ -12,8 +12,8 @@ public class BulletProjectile : Projectile
 
 	public bool OwnerImmuneToDamage;
 
-	private Vector3 _lastPosition1;
-	private Vector3 _lastPosition2;
+	private Vector3 _positionTwoFramesAgo;
+	private Vector3 _positionLastFrame;
 
 	protected List<MechBodyPart> _bodyPartsHit = new List<MechBodyPart>();
 
@@ -21,7 +21,7 @@ public class BulletProjectile : Projectile
 	{
 		base.StartFlying(startPosition, flyDirection, makeFlyBySound, owner);
 
-		_lastPosition1 = _lastPosition2 = transform.position;
+		_positionTwoFramesAgo = _positionLastFrame = transform.position;
 
 
 		_bodyPartsHit.Clear();
@@ -84,7 +84,7 @@ public class BulletProjectile : Projectile
 				}
 
 				// we know we hit since we have a trigger; hit arm/leg
-				bool destroyed = _bodyPartsHit[i].TryStabVolume(_lastPosition1, transform.position, Singleton<AttackManager>.Instance.GetNextAttackID(), VoxelDestructionRadius);
+				bool destroyed = _bodyPartsHit[i].TryStabVolume(_positionTwoFramesAgo, transform.position, Singleton<AttackManager>.Instance.GetNextAttackID(), VoxelDestructionRadius);
 				if (destroyed)
 				{
 					if (ApplyKnockDown && mover != null)
@@ -97,7 +97,7 @@ public class BulletProjectile : Projectile
 			}
 		}
 
-		_lastPosition1 = _lastPosition2;
-		_lastPosition2 = transform.position;
+		_positionTwoFramesAgo = _positionLastFrame;
+		_positionLastFrame = transform.position;
 	}
 }
